@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace ucics
+namespace uci
 {
     /// <summary>
     /// Two bytes viewed either as a raw UInt16 or as channel plus write mode.
@@ -31,6 +31,8 @@ namespace ucics
     {
         Carrier = 0,//载波数据
         ModWave = 1,//调制波
+        ARB_LOAD_CARRIER_FILE = Carrier,
+        ARB_LOAD_Modulate_FILE = ModWave,
         Disk = 2,         //直接写磁盘，通道号为文件名
     }
 
@@ -42,6 +44,7 @@ namespace ucics
         /// Refers to both channels together.
         /// </summary>
         CHALL = 100, //波文件通道可以包括 CH1+CH2,固件CHALL=CH1+CH2
+        CH_ALL = CHALL,
         /// <summary>
         /// Marks no channel.
         /// </summary>
@@ -52,6 +55,7 @@ namespace ucics
     {
         OFF = 0,
         ON = 1,
+        Open = ON,
     }
 
     /// <summary>
@@ -110,11 +114,13 @@ namespace ucics
     {
         LAN = 0x01,
         USB = 0x10,
+        UCI_LAN = LAN,
+        UCI_USB = USB,
     }
 
 
 }
-namespace ucics.SG4162A
+namespace uci.SG4162A
 {
     public enum SGKeys : Int32
     {

@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
-using ucics.Model;
+using uci.Model;
 
-namespace ucics
+namespace uci
 {
     public class UCIInterop
     {
@@ -39,7 +39,7 @@ namespace ucics
         /// <param name="_timeOut">超时ms</param>
         /// <returns>负数为操作异常，否则为正 可以差异调用的函数返回值</returns>
         [DllImport("uci.dll", EntryPoint = "uci_QueryNodes", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public static extern int QueryNodes(ref QParams _params, Node[] _outBuf, ref int _nodeCnt, UInt32 _timeOut);
+        public static extern int QueryNodes(ref QParams _params, [In, Out] Node[] _outBuf, ref int _nodeCnt, UInt32 _timeOut);
 
         /// <summary>
         /// 写数据
@@ -99,6 +99,19 @@ namespace ucics
 
         [DllImport("uci.dll", EntryPoint = "uci_ReadToFile", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public static extern int ReadToFile(UInt32 _session, ref RFileParams _info);
+
+        /// <summary>
+        /// Sets library attributes, "name:value;" pairs such as "lang:0;devchange:1;" (language,
+        /// device-change notification); session may be InvalidSession for the library itself.
+        /// </summary>
+        [DllImport("uci.dll", EntryPoint = "uci_SetAttribute", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
+        public static extern int SetAttribute(UInt32 _session, string _attrs, Byte[] _data, UInt32 _len);
+
+        /// <summary>
+        /// Releases the library; called once at exit.
+        /// </summary>
+        [DllImport("uci.dll", EntryPoint = "uci_ExInstance", CallingConvention = CallingConvention.StdCall)]
+        public static extern int ExInstance();
 
         [DllImport("uci.dll", EntryPoint = "uci_GetLastError", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         protected static extern IntPtr LastError();
@@ -162,6 +175,7 @@ namespace ucics
                 // The library writes raw Node records into the unmanaged buffer, which are
                 // unmarshaled below one record at a time.
                 ret = UCIInterop.Query(ref rp, nmp.Ptr, (UInt32)nmp.Size);
+                GC.KeepAlive(qp);
                 // Negative codes return at once with n and readCnt left as they were.
                 if (UCIInterop.UCIError(ret)) { return ret; }
                 if (ret >= 0)
@@ -219,6 +233,10 @@ namespace ucics
         //USB接口设备
         USB = 0,
         LAN = 1,      //局域网设备
+        TCP = LAN,
+        TCPIP = LAN,
+        Serial = 2,
+        COM = Serial,
     }
 
     /// <summary>
@@ -228,6 +246,7 @@ namespace ucics
     public enum UciStatus : long
     {
         NoError = 0x00,      //无错误
+        Ok = NoError,
         /// <summary>
         /// 库未知错误
         /// </summary>
@@ -268,6 +287,10 @@ namespace ucics
         /// 未知异常
         /// </summary>
         Unknown = -1041,
+        /// <summary>
+        /// 写数据失败，连接已断开
+        /// </summary>
+        WriteDataFail = -1042,
 
         #region Errors for connection method
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace ucics.Model
+namespace uci.Model
 {
     ///指针辅助
     public class Pointer
@@ -40,6 +40,6 @@ namespace ucics.Model
         public IntPtr Ptr { get { return _ptr; } }
 
         ///得到结构类型
-        public object ToObject(object obj) { Marshal.PtrToStructure(this._ptr, obj); return obj; }
+        public object ToObject(object obj) { return Marshal.PtrToStructure(this._ptr, obj.GetType()); }
     }
 }

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using uci;
+using Xunit;
+
+namespace Tests
+{
+    public class UciLibraryTests
+    {
+        private const string UsbAddr = "[T:usb][PID:0x1234][VID:0x5678][ADDR:1-2]";
+        private const string LanAddr = "[T:TCPIP][IP:127.0.0.1][PORT:5025]";
+        private const string UsbNode = "UTG2025A|SG|SN001|" + UsbAddr;
+        private const string LanNode = "UTP3305S|POWER|SN002|" + LanAddr;
+
+        private static string ReadText(ucisgcom com, string cmd)
+        {
+            byte[] buf = new byte[64];
+            int r = com.Read(cmd, buf, 1000);
+            return r < 0 ? null : Encoding.ASCII.GetString(buf, 0, r);
+        }
+
+        [Fact]
+        public void Session_WriteThenQuery_AnswersTheKeptValue()
+        {
+            Native.SetNodes(UsbNode);
+            ucisgcom com = new ucisgcom();
+            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            Assert.True(com.Write(":SOURce1:VOLTage 5.5;VSET2:3.3", 1000) >= 0);
+
+            Assert.Equal("5.5", ReadText(com, ":SOURce1:VOLTage?"));
+            // The form uci_utp3305s uses: write the query, then read with no command.
+            Assert.True(com.Write("VSET2?", 1000) >= 0);
+            Assert.Equal("3.3", ReadText(com, string.Empty));
+            Assert.Equal("UTG2025A", ReadText(com, "IDN?;"));
+            Assert.True(com.IsConnectedOK());
+
+            com.Close();
+            com.Close();
+            Assert.False(com.IsConnectedOK());
+        }
+
+        [Fact]
+        public void Errors_BadAddressAndClosedSession_GiveNegativeCodeAndText()
+        {
+            ucisgcom com = new ucisgcom();
+            Assert.Equal((int)UciStatus.Connect_InvalidAddress, com.Open("127.0.0.1", 1000));
+            Assert.False(string.IsNullOrEmpty(UCIInterop.GetLastError()));
+
+            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            Assert.Null(ReadText(com, "NEVERSET?"));
+            com.Close();
+            Assert.Equal((int)UciStatus.Invalid_Session, com.Write("VSET1:1", 1000));
+            Assert.Equal("invalid session", UCIInterop.GetLastError());
+        }
+
+        [Fact]
+        public void QueryAllConnections_ListsTheNodesOfTheAskedKind()
+        {
+            Native.SetNodes(UsbNode + ";" + LanNode);
+            Node[] nodes = new Node[8];
+            UInt32 count = 0;
+            QParams all = new QParams { Type = QueryNodeType.LAN | QueryNodeType.USB, TimeOut = 1000 };
+            Assert.True(UCIInterop.QueryAllConnections(ref all, nodes, ref count) >= 0);
+            Assert.Equal(2u, count);
+            Assert.Equal(QueryNodeType.UCI_USB, nodes[0].Type);
+            Assert.Equal("UTG2025A", nodes[0].Name);
+            Assert.Equal(UsbAddr, nodes[0].UCIAddr);
+            Assert.Equal(0x1234, nodes[0].USB.PID);
+            Assert.Equal("1-2", nodes[0].USB.Addr);
+            Assert.Equal("127.0.0.1", nodes[1].LAN.IP);
+            Assert.Equal(5025, nodes[1].LAN.Port);
+
+            QParams lan = new QParams { Type = QueryNodeType.LAN, TimeOut = 1000 };
+            int n = nodes.Length;
+            Node[] direct = new Node[n];
+            UCIInterop.QueryNodes(ref lan, direct, ref n, 1000);
+            Assert.Equal(1, n);
+            Assert.Equal("SN002", direct[0].SN);
+        }
+
+        [Fact]
+        public void DeviceChange_ReachesDeviceChangeEvent_AndBreaksTheSession()
+        {
+            Native.SetNodes(UsbNode);
+            ucisgcom com = new ucisgcom();
+            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            UCIInterop.SetAttribute(UCIInterop.InvalidSession, "lang:0;devchange:1;", null, 0);
+            List<DevChangeArgs> events = new List<DevChangeArgs>();
+            com.DeviceChangeEvent += (s, e) => events.Add(e);
+
+            Native.SetNodes(UsbNode + ";" + LanNode);
+            com.Write("local:2", 1000);
+            Assert.Equal(USBChangeEvent.PLUGIN, Assert.Single(events).Event);
+            Assert.Equal("UTP3305S", events[0].DevName);
+
+            events.Clear();
+            Native.SetNodes(LanNode);
+            Assert.Equal(UciStatus.WriteDataFail, com.ReadScreen(new byte[16], 1000));
+            DevChangeArgs removed = Assert.Single(events);
+            Assert.Equal(USBChangeEvent.Removed, removed.Event);
+            Assert.Equal(0x1234, removed.PID);
+            Assert.Equal(0x5678, removed.VID);
+
+            events.Clear();
+            Native.SetNodes(LanNode + ";" + UsbNode);
+            Assert.True(com.Write("local:2", 1000) >= 0);
+            Assert.Contains(events, e => e.Event == USBChangeEvent.DeviceOpend);
+            com.Close();
+            UCIInterop.SetAttribute(UCIInterop.InvalidSession, "devchange:0;", null, 0);
+        }
+
+        [Fact]
+        public void WriteARBFile_ReportsProgress_AndStopsWhenCancelled()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[2500]);
+            ucisgcom com = new ucisgcom();
+            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            List<int> frames = new List<int>();
+            int cancelAt = 0;
+            com.FileTranfer += (s, e) =>
+            {
+                frames.Add(e.FrameCount);
+                Assert.Equal(3, e.FrameSum);
+                if (e.FrameCount == cancelAt) e.Return = -1;
+            };
+
+            Assert.True(com.WriteARBFile(path, SGCHNo.CH2, ARBWriteMode.ARB_LOAD_CARRIER_FILE, FileMedium.FM_RAM, 1000) >= 0);
+            Assert.Equal(new[] { -1, 1, 2, 3 }, frames);
+
+            frames.Clear();
+            cancelAt = 1;
+            Assert.True(com.WriteARBFile(path, SGCHNo.CH2, ARBWriteMode.Carrier, FileMedium.FM_RAM, 1000) < 0);
+            Assert.Equal(new[] { -1, 1 }, frames);
+            com.Close();
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void CaptureScreen_SavesTheBitmapOfTheExpectedSize()
+        {
+            string path = Path.GetTempFileName();
+            ucisgcom com = new ucisgcom();
+            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            com.Write("bmp BM0123", 1000);
+            ucisgcom.BitmapFileSize = 6;
+            Assert.True(com.CaptureScreen(path));
+            Assert.Equal("BM0123", File.ReadAllText(path));
+
+            ucisgcom.BitmapFileSize = 100;
+            Assert.False(com.CaptureScreen(path));
+            com.Close();
+            File.Delete(path);
+        }
+    }
+}
