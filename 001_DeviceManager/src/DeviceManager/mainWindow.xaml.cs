@@ -77,7 +77,6 @@ namespace DeviceManager
         public MainWindow()
         {
             InitializeComponent();
-            this.DataContext = this;
             _QueryImp = new QueryNodes(this);
             _QueryImp.RefreshNodes = RefreshTree;
             u_treeQueryAll.Tag = QueryClass.All;
@@ -145,6 +144,7 @@ namespace DeviceManager
             _ItemARBEditor.DisplayName = DeviceManager.Properties.Resources.APP_NAME_EDIT_ARB;
             _ItemARBEditor.Description = DeviceManager.Properties.Resources.APP_TIPS_ARB;
             _ItemARBEditor.Icon = "../Image/arb.png";
+            this.DataContext = this;
 
             //监听回调
             u_treeQueryAll.IsSelected = true;
@@ -760,7 +760,7 @@ namespace DeviceManager
             {
                 // A device-change update triggers a USB-only requery; inserts are ignored here.
                 case uci.UCIWPARAM.DUR_DEVCHANGE_UPDATE:
-                    OnQueryNodes(QueryClass.USB);
+                    Dispatcher.BeginInvoke(new Action(() => OnQueryNodes(QueryClass.USB)));
                     break;
 
                 case uci.UCIWPARAM.DUR_DEVCHANGE_INSERT:

@@ -24,5 +24,41 @@ namespace DeviceManager.Properties {
                 this["Culture"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string PathVirtualCtrlPanel {
+            get {
+                return ((string)(this["PathVirtualCtrlPanel"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string PathDSOCtrlApp {
+            get {
+                return ((string)(this["PathDSOCtrlApp"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string PathARBEditor {
+            get {
+                return ((string)(this["PathARBEditor"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string PathWaveAnalysisApp {
+            get {
+                return ((string)(this["PathWaveAnalysisApp"]));
+            }
+        }
     }
 }
