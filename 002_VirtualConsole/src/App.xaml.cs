@@ -10,10 +10,8 @@ using Microsoft.Win32;
 using uci;
 using System.Diagnostics;
 using Virtual_Console.DataAccess;
-using Virtual_Console.SuperControlView;
 using Virtual_Console.View;
 using Virtual_Console.Model;
-using Virtual_Console.View.Items;
 using VisaService;
 
 namespace Virtual_Console
@@ -73,6 +71,7 @@ namespace Virtual_Console
             catch (Exception exp)
             {
                 MessageBox.Show("Startup Error:" + exp.Message);
+                System.Windows.Application.Current.Shutdown();
             }
         }
 

@@ -72,7 +72,6 @@ namespace Virtual_Console {
 
     public static bool IsReleaseVer = true;
     public static bool EnableLogWndConnect = true;
-    public static COMNode CurSelDevice = null;
     public static bool EnableTimerCheckConnect = true;
     public static bool EnableTimer_ShowConnectStatus = true;
     public static bool EnableTimer_BackgroundUpdateView = true;

@@ -61,7 +61,11 @@ namespace Virtual_Console.DataAccess
 
                 r = (int)Write(msg, 1000);
 
-                r = Read(msg, v, (uint)timeout);
+                if (r >= 0)
+                {
+                    msg = string.Empty;
+                    r = Read(msg, v, (uint)timeout);
+                }
 
                 return (r >= 0);
             }
