@@ -13,6 +13,7 @@ using System.Windows.Input;
 using System.Reflection;
 using System.Threading;
 using System.IO;
+using uci;
 namespace Virtual_Console
 {
     /// <summary>
@@ -39,9 +40,6 @@ namespace Virtual_Console
             }
 
             _panelVM = vm;
-            // The window binds to its own properties; AutoConnect forwards to the panel view
-            // model.
-            this.DataContext = this;
             ARBLoadMode = new string[] { Virtual_Console.Properties.Resources.ARB_LOAD_AS_CARRIER, Virtual_Console.Properties.Resources.ARB_LOAD_AS_MODULATE };
             ARBLoadModeIndex = Virtual_Console.Properties.Settings.Default.ARBLoadModeIndex;
             // A saved index beyond the two modes falls back to carrier, so the combo box never
@@ -60,6 +58,9 @@ namespace Virtual_Console
             u_selectfileARB.Path = Virtual_Console.Properties.Settings.Default.LastARBFilePath;
 
             AutoConnect = Virtual_Console.Properties.Settings.Default.AUTO_CONNECT;
+            // The window binds to its own properties, which raise no change notice, so it is bound
+            // once they are filled; AutoConnect forwards to the panel view model.
+            this.DataContext = this;
 
             _timerTips = new System.Timers.Timer(4000);
             _timerTips.Elapsed += new ElapsedEventHandler(_timerTips_Elapsed);
@@ -290,7 +291,8 @@ namespace Virtual_Console
         private void ShowTips(string tips)
         {
             tbTips.Text = tips;
-            _timerTips.Enabled = true;
+            _timerTips.Stop();
+            _timerTips.Start();
         }
         private void ShowCMDResult(bool r, string cmdDescription,string detailMessage=null)
         {

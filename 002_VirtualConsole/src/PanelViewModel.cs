@@ -413,7 +413,8 @@ namespace Virtual_Console
                     {
                         // Only these device classes are asked for the LED state, with a 200 ms
                         // timeout. If the query fails, LEDStatus keeps its last value.
-                        if (AppSetting.DevParams.DeviceClass == DeviceClassType.UTG1000A ||
+                        if (AppSetting.DevParams.DeviceClass == DeviceClassType.UTG2000A ||
+                            AppSetting.DevParams.DeviceClass == DeviceClassType.UTG1000A ||
                             AppSetting.DevParams.DeviceClass == DeviceClassType.SG8000 ||
                             AppSetting.DevParams.DeviceClass == DeviceClassType.UTG6000B)
                         {

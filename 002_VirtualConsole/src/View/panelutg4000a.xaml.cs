@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using uci;
-using Virtual_Console.ViewModel;
 using Virtual_Console.Model;
 using Virtual_Console.DataAccess;
 using Virtual_Console.Properties;
@@ -20,7 +19,6 @@ namespace Virtual_Console.View
     {
         private bool _IsMouseDown;
         private bool _IsZoomIn;
-        private uci_utg4162a _COM;
         private string _DevBuildName;
         private bool _IsPresetStatusON;
         private LEDStatus _LedStatus = default(LEDStatus);
@@ -34,15 +32,11 @@ namespace Virtual_Console.View
         {
             InitializeComponent();
 
-            Style = Application.Current.Resources["CtrlWndStyle"] as Style;
             imageScreen.Source = viewPanel.MemBitmap;
 
             PanelVM.ReConnectDone += new EventHandler(PanelVM_ReConnectDone);
             App.SGCOM.DeviceChangeEvent += new EventHandler<DevChangeArgs>(SGCOM_DeviceChangeEvent);
 
-            // Holds null if the connection is not a uci_utg4162a, in which case UpdateLedStatus
-            // will throw.
-            _COM = App.SGCOM as uci_utg4162a;
             _DevBuildName = buildName;
 
             DataContext = PanelVM;
@@ -71,6 +65,12 @@ namespace Virtual_Console.View
 
         private void SGCOM_DeviceChangeEvent(object sender, DevChangeArgs e)
         {
+            if (!this.Dispatcher.CheckAccess())
+            {
+                // Raised on the library's thread; the message is shown from the window's.
+                this.Dispatcher.BeginInvoke(new EventHandler<DevChangeArgs>(SGCOM_DeviceChangeEvent), sender, e);
+                return;
+            }
             switch (e.Event)
             {
                 case USBChangeEvent.DeviceOpend:
@@ -86,6 +86,8 @@ namespace Virtual_Console.View
 
         private void PanelVM_ReConnectDone(object sender, EventArgs e)
         {
+            // A reconnect opens a new App.SGCOM, whose device messages this window wants too.
+            App.SGCOM.DeviceChangeEvent += new EventHandler<DevChangeArgs>(SGCOM_DeviceChangeEvent);
             // The reconnect event may be raised off the UI thread, so the LED refresh is
             // marshalled onto the dispatcher; it touches WPF controls.
             this.Dispatcher.BeginInvoke(new Action<SGCHNo>(Thread_Reconnect), System.Windows.Threading.DispatcherPriority.Render, SGCHNo.CH1);
@@ -109,7 +111,9 @@ namespace Virtual_Console.View
         {
             // A negative return from the sync, with a 1000 timeout, means the LED state could not
             // be read. The toggle buttons are then left as they were rather than reset.
-            int moreCount = this._COM.SyncLedStatus(ref _LedStatus, 1000);
+            // App.SGCOM is read here rather than kept, so after a reconnect the new session is
+            // polled; for this window's device class it is a uci_utg4162a.
+            int moreCount = ((uci_utg4162a)App.SGCOM).SyncLedStatus(ref _LedStatus, 1000);
 
             if (moreCount >= 0 )
             {

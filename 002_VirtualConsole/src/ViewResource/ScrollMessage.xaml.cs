@@ -1,6 +1,10 @@
 using System;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Timers;
+
+using Virtual_Console.Model;
 
 namespace Virtual_Console.ViewResource
 {
@@ -18,7 +22,7 @@ namespace Virtual_Console.ViewResource
             InitializeComponent();
             _timerTips = new System.Timers.Timer(4000);
             _timerTips.Elapsed += new ElapsedEventHandler(_timerTips_Elapsed);
-            // One-shot: the timer fires once per message and stays stopped until ShowText enables
+            // One-shot: the timer fires once per message and stays stopped until ShowText starts
             // it again.
             _timerTips.AutoReset = false;
         }
@@ -35,8 +39,11 @@ namespace Virtual_Console.ViewResource
         private void ClearTips()
         {
             // Only the visible text is cleared; _Message and so the Message getter keep the last
-            // value.
+            // value. With nothing shown, the next message of any type may show.
             this.tb.Text = String.Empty;
+            this.u_tbMessageHead.Text = String.Empty;
+            this.u_tbMessage.Text = String.Empty;
+            _CurType = MessageType.Normal;
         }
 
         public string Message
@@ -83,35 +90,107 @@ namespace Virtual_Console.ViewResource
         {
             _Message = txt;
             this.tb.Text = txt;
-            // Restarts the one-shot countdown on each new message, so text shown later is cleared
-            // four seconds after its own display rather than the earlier one's.
-            _timerTips.Enabled = true;
+            RestartClearTimer();
         }
 
-        public void ShowMessage(String message, String caption, Virtual_Console.Model.MessageType type)
+        /// <summary>
+        /// Stop then start restarts the one-shot countdown, so text shown later is cleared four
+        /// seconds after its own display rather than the earlier one's.
+        /// </summary>
+        private void RestartClearTimer()
         {
-            String c = String.Empty;
-            // Only an empty caption is skipped; any other caption, e.g. "Pump", gives "[Pump]   "
-            // followed by the message.
-            if (caption != String.Empty)
+            _timerTips.Stop();
+            _timerTips.Start();
+        }
+
+        /// <summary>
+        /// A new message is shown only if its severity is at least as high as the one shown now:
+        /// Information yields to Warning or Error, Warning only to Error, Error to anything.
+        /// </summary>
+        public void ShowMessage(string message, string caption, MessageType type)
+        {
+            if (_CurType == MessageType.Information)
             {
-                c = "[" + caption + "]   ";
+                switch (type)
+                {
+                    case MessageType.Warning:
+                    case MessageType.Error:
+                        ShowMesValue(message, caption, type);
+                        break;
+                }
             }
-            // A type outside these four cases shows nothing and leaves the timer untouched.
+            else if (_CurType == MessageType.Warning)
+            {
+                switch (type)
+                {
+                    case MessageType.Error:
+                        ShowMesValue(message, caption, type);
+                        break;
+                }
+            }
+            else
+            {
+                ShowMesValue(message, caption, type);
+            }
+        }
+
+        /// <summary>
+        /// Records the new type first, so after an Error any later message, even Information, may
+        /// replace it.
+        /// </summary>
+        private void ShowMesValue(string message, string caption, MessageType type)
+        {
+            _CurType = type;
             switch (type)
             {
-                case Virtual_Console.Model.MessageType.Normal:
-                    this.Message = c + message;
+                case MessageType.Normal:
+                    this.u_dpParentView.Background = null;
                     break;
-                case Virtual_Console.Model.MessageType.Error:
-                    this.ErrMessage = c + message;
+                case MessageType.Information:
+                    this.u_dpParentView.Background = brush_Light_Blue;
                     break;
-                case Virtual_Console.Model.MessageType.Warning:
-                    this.WarningMessage = c + message;
+                case MessageType.Warning:
+                    this.u_dpParentView.Background = brush_Yellow;
                     break;
-                case Virtual_Console.Model.MessageType.Information:
-                    this.InfoMessage = c + message;
+                case MessageType.Error:
+                    this.u_dpParentView.Background = brush_Pink;
                     break;
+                // Unknown types leave the text unchanged but have already become the current type.
+                default:
+                    return;
+            }
+
+            this.u_tbMessageHead.Text = caption;
+            this.u_tbMessage.Text = message;
+
+            // The clearing timer gives each new message its full time.
+            RestartClearTimer();
+        }
+
+        /// <summary>
+        /// Nothing is shown at start, so the first message of any type shows.
+        /// </summary>
+        MessageType _CurType = MessageType.Normal;
+
+        Brush brush_Light_Blue = new SolidColorBrush(Color.FromArgb(0xFF, 0x81, 0xd6, 0xf0));
+        Brush brush_Yellow = new SolidColorBrush(Color.FromArgb(0xFF, 0xfe, 0xdf, 0x55));
+        Brush brush_Pink = new SolidColorBrush(Color.FromArgb(0xFF, 0xEe, 0x4a, 0x00));
+
+        private void btn_Message_action_Click(object sender, RoutedEventArgs e)
+        {
+            Button _theBtn = sender as Button;
+            if (_theBtn != null)
+            {
+                string _TagValue = _theBtn.Tag as string;
+                // Only the literal tags "Hide" and "Show" act; other tags do nothing.
+                if (_TagValue == "Hide")
+                {
+                    this.u_dpParentView.Visibility = Visibility.Hidden;
+                }
+                else if (_TagValue == "Show")
+                {
+                    this.u_dpParentView.Visibility = Visibility.Visible;
+                }
             }
         }
     }

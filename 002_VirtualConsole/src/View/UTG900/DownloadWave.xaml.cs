@@ -27,7 +27,8 @@ namespace Virtual_Console.View.UTG900
             // Saved indices are used as-is and must stay within the two-entry arrays above.
             ARBLoadModeIndex = Settings.Default.ARBLoadModeIndex;
             ARBLoadChannelIndex = Settings.Default.ARBLoadChannelIndex;
-			DataContext = this;
+			// Bound once loaded, so the commands its host sets after construction are read.
+			Loaded += delegate { DataContext = this; };
 
 
 			timerTips = new System.Timers.Timer(3000);
