@@ -1095,7 +1095,7 @@ namespace Virtual_Console.View
                             SetTips("请先选择存储路径！", 3000, true);
                             return;
                         }
-                        string ScreenShotFile = AppSetting.GetScreenshotFilePath(u_selectFolderScreenShotPower.Path, "_A.png");
+                        string ScreenShotFile = AppSetting.GetScreenshotFilePath(u_selectFolderScreenShotPower.Path, "_W.png");
                         u_plotterPower.SaveScreenshot(ScreenShotFile);
                         Virtual_Console.Properties.Settings.Default.P3KC_POWER_WAV_SAVE_DIR = u_selectFolderScreenShotPower.Path;
                         Virtual_Console.Properties.Settings.Default.Save();
@@ -1178,8 +1178,8 @@ namespace Virtual_Console.View
                 temp = BitConverter.ToSingle(rspAry, 84);
                 _settingViewModel.OCP_CH2 = temp;
                 _DictHistory.AddrKeyHistory(u_propCH2OCP, temp);
-                // CH3 only offers fixed voltages. The combo box entry whose numeric code equals
-                // the set value at offset 60 is selected. An exact float compare means a value
+                // CH3 only offers fixed voltages. The combo box entry whose numeric code, narrowed
+                // to float like the reply, equals the set value at offset 60 is selected. A value
                 // with no matching code leaves the selection unchanged.
                 temp = BitConverter.ToSingle(rspAry, 60);
                 double itemp;
@@ -1188,7 +1188,7 @@ namespace Virtual_Console.View
                     itemp = 0;
                     if (double.TryParse(stuff.Code, out itemp))
                     {
-                        if (itemp == temp)
+                        if ((float)itemp == (float)temp)
                             _settingViewModel.SelectLocation_CH3Output = stuff;
                     }
                 }

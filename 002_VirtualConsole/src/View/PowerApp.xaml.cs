@@ -666,12 +666,11 @@ namespace Virtual_Console.View
 
             Console.WriteLine("VSET1? : {0}; ISET1? : {1}; VSET2? : {2}; ISET2? : {3};", u_propCH1Voltage.Text, u_propCH1Current.Text, u_propCH2Voltage.Text, u_propCH2Current.Text);
             SyncDevice_Status();
-            // Beep and lock go into _timerStatus, but the status shown just below comes from
-            // _timerStatus.Status. SyncDevice_Status fills only _threadStatus, so that field stays
-            // at 0 here.
+            // Beep and lock go into _timerStatus; the status shown is the one SyncDevice_Status
+            // just read into _threadStatus.
             _COM.QueryValue("BEEP?", timeout, ref _timerStatus.Beep);
             _COM.QueryValue("LOCK?", timeout, ref _timerStatus.Lock);
-            SyncStatus_UI(_timerStatus.Status);
+            SyncStatus_UI(_threadStatus.Status);
             SyncStatus_Beep_UI(_timerStatus.Beep);
             SyncTrackMode_UI();
             SetTips(Virtual_Console.Properties.Resources.P_TIPS_SYNC_DONE);
@@ -1172,6 +1171,14 @@ namespace Virtual_Console.View
             Independent = 0, //独立
             Serial = 1, //串联
             Parallel = 2, //并联
+        }
+        /// <summary>
+        /// The digit of the LOCK command: LOCK0 hands the front panel back, LOCK1 locks it.
+        /// </summary>
+        private enum ControlMode
+        {
+            Local = 0,
+            Remote = 1,
         }
         /// <summary>
         /// Ties one entry field to its readout, its ErrorSub tolerance and the unit used in

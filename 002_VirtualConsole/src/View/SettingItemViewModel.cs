@@ -2,8 +2,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using Virtual_Console.TinyMVVM;
-using Virtual_Console.TinyMVVM.Mes_BoxService;
-using Virtual_Console.TinyMVVM.NavigationService;
 
 
 namespace Virtual_Console.View
