@@ -15,14 +15,15 @@ namespace Tests
         private const string Addr = "[T:usb][PID:0x1234][VID:0x5678]";
 
         /// <summary>
-        /// Plays the instrument's side: puts the raw lamp bytes where "led?" finds them.
+        /// Plays the instrument's side: keeps raw bytes (lamps, status frames) where a query of
+        /// the header finds them; the stand-in keeps them for the address, for every session.
         /// </summary>
-        private sealed class LampDevice : uci_utg4162a
+        private sealed class Instrument : uci_utg4162a
         {
-            public void SetLamps(byte[] lamps)
+            public void Keep(string header, byte[] data)
             {
-                WParams wp = new WParams { CMDString = "led", TimeOut = 1000 };
-                Assert.True(UCIInterop.Write(_session, ref wp, lamps, (UInt32)lamps.Length) >= 0);
+                WParams wp = new WParams { CMDString = header, TimeOut = 1000 };
+                Assert.True(UCIInterop.Write(_session, ref wp, data, (UInt32)data.Length) >= 0);
             }
         }
 
@@ -51,22 +52,26 @@ namespace Tests
             uci_utp3303c com = new uci_utp3303c();
             Assert.True(com.Open(Addr, 1000) >= 0);
 
-            Assert.True(com.SetParam("OUTP2 1"));
-            byte state = 0;
-            Assert.True(com.QueryValue("OUTP2?", 500, ref state));
-            Assert.Equal((byte)'1', state);
+            // PowerApp's set and read-back of CH1's voltage.
+            Assert.True(com.SetParam("VSET1:12.50"));
+            double v;
+            Assert.True(com.QueryValue("VSET1?", 500, out v, 2));
+            Assert.Equal(12.5, v);
+            byte first = 0;
+            Assert.True(com.QueryValue("VSET1?", 500, ref first));
+            Assert.Equal((byte)'1', first);
             com.Close();
         }
 
         [Fact]
         public void Utg4162a_SyncLedStatus_CopiesTheLampBytesIntoTheStruct()
         {
-            LampDevice com = new LampDevice();
+            Instrument com = new Instrument();
             Assert.True(com.Open(Addr, 1000) >= 0);
             byte[] lamps = new byte[17];
             lamps[14] = 1; // CH1
             lamps[16] = 1; // SQUARE
-            com.SetLamps(lamps);
+            com.Keep("led", lamps);
 
             LEDStatus status = new LEDStatus();
             Assert.Equal(17, com.SyncLedStatus(ref status, 1000));
@@ -76,7 +81,7 @@ namespace Tests
             Assert.Equal(VSwitch.OFF, status.SINE);
 
             // A reply shorter than the 17 lamps is an error and leaves status as it was.
-            com.SetLamps(new byte[] { 1, 1, 1 });
+            com.Keep("led", new byte[] { 1, 1, 1 });
             Assert.True(com.SyncLedStatus(ref status, 1000) < 0);
             Assert.Equal(VSwitch.OFF, status.Noise);
             com.Close();
@@ -97,6 +102,59 @@ namespace Tests
             uci_utg4162a generator = new uci_utg4162a();
             LEDStatus status = new LEDStatus();
             Assert.Equal((int)UciStatus.Invalid_Session, generator.SyncLedStatus(ref status, 1000));
+        }
+
+        private static string ReadKept(ucisgcom com, string query)
+        {
+            byte[] buf = new byte[64];
+            int r = com.Read(query, buf, 1000);
+            Assert.True(r >= 0);
+            return Encoding.ASCII.GetString(buf, 0, r);
+        }
+
+        [Fact]
+        public void WriteKey_AsPanelViewModelSendsIt_ReachesTheDeviceAsKeyName()
+        {
+            uci_utg2025a com = new uci_utg2025a();
+            Assert.True(com.Open(Addr, 1000) >= 0);
+
+            // MainWindow's buttons pass their Tag, e.g. the Utility key.
+            Assert.True(com.WriteKey("util", 1000) >= 0);
+            Assert.Equal("util", ReadKept(com, "key?;"));
+            com.Close();
+        }
+
+        [Fact]
+        public void SyncFrameRead_As1000LReadsIt_GivesThe42Bytes()
+        {
+            Instrument device = new Instrument();
+            Assert.True(device.Open(Addr, 1000) >= 0);
+            uci_utg2025a com = new uci_utg2025a();
+            Assert.True(com.Open(Addr, 1000) >= 0);
+            byte[] frame = new byte[42];
+            frame[8] = 0xB5;  // first top-left digit: '5' with its point
+            frame[41] = 0x03; // Output and Sync lamps
+            device.Keep("SYNC", frame);
+
+            byte[] data = new byte[42];
+            Assert.Equal(42, com.Read("SYNC?;", data, 3000));
+            Assert.Equal(frame, data);
+            com.Close();
+            device.Close();
+        }
+
+        [Fact]
+        public void LedRead_AsPanelViewModelPollsIt_GivesTheLampBits()
+        {
+            uci_utg2025a com = new uci_utg2025a();
+            Assert.True(com.Open(Addr, 1000) >= 0);
+            Assert.True(com.Write("bmpled 5", 1000) >= 0);
+
+            int status;
+            Assert.True(com.Read("bmpled?", out status, 200) >= 0);
+            // Bits 0 and 2: the first channel lamp and the trigger lamp.
+            Assert.Equal(5, status);
+            com.Close();
         }
     }
 }
