@@ -16,11 +16,6 @@ namespace Tests
     /// </summary>
     public class DeviceManagerTests
     {
-        private const string UsbAddr = "[T:usb][PID:0x1234][VID:0x5678][ADDR:1-2]";
-        private const string LanAddr = "[T:TCPIP][IP:127.0.0.1][PORT:5025]";
-        private const string UsbNode = "UTG2025A|SG|SN001|" + UsbAddr;
-        private const string LanNode = "UTP3305S|POWER|SN002|" + LanAddr;
-
         /// <summary>
         /// Stands in for the window's Dispatcher: what QueryNodes posts runs on the test thread.
         /// </summary>
@@ -44,7 +39,7 @@ namespace Tests
         [Fact]
         public void QueryNodes_Run_HandsTheNodesAndCountsBackThroughTheContext()
         {
-            Native.SetNodes(UsbNode + ";" + LanNode);
+            Native.SetNodes(Native.UsbNode + ";" + Native.LanNode);
             QueueContext ui = new QueueContext();
             QueryNodes query = new QueryNodes(ui);
             QueryArgs result = new QueryArgs();
@@ -56,7 +51,7 @@ namespace Tests
             Assert.Equal(1, result.USBCount);
             Assert.Equal((int)QueryClass.LAN | (int)QueryClass.USB, result.QueryTypeFlags);
             Assert.Equal(new[] { "UTG2025A", "UTP3305S" }, query.Nodes.Select(n => n.COMInfo.Name));
-            Assert.Equal(UsbAddr, query.Nodes[0].COMInfo.UCIAddr);
+            Assert.Equal(Native.UsbAddr, query.Nodes[0].COMInfo.UCIAddr);
             Assert.Equal("UTG2025A", query.Nodes[0].DisplayName);
             Assert.Equal("POWER", query.Nodes[1].COMInfo.DevType);
 
@@ -70,7 +65,7 @@ namespace Tests
         [Fact]
         public void QueryNodes_RunCOM_ListsTheSerialPortsOnly()
         {
-            Native.SetNodes(UsbNode);
+            Native.SetNodes(Native.UsbNode);
             QueueContext ui = new QueueContext();
             QueryNodes query = new QueryNodes(ui);
             QueryArgs result = new QueryArgs { LANCount = -1, USBCount = -1 };

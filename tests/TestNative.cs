@@ -12,6 +12,14 @@ namespace Tests
     /// </summary>
     internal static class Native
     {
+        /// <summary>
+        /// A USB signal generator and a LAN power supply, as UCI_NODES records.
+        /// </summary>
+        public const string UsbAddr = "[T:usb][PID:0x1234][VID:0x5678][ADDR:1-2]";
+        public const string LanAddr = "[T:TCPIP][IP:127.0.0.1][PORT:5025]";
+        public const string UsbNode = "UTG2025A|SG|SN001|" + UsbAddr;
+        public const string LanNode = "UTP3305S|POWER|SN002|" + LanAddr;
+
         [DllImport("libc", EntryPoint = "setenv")]
         private static extern int setenv(string name, string value, int overwrite);
 

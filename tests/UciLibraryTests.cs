@@ -9,11 +9,6 @@ namespace Tests
 {
     public class UciLibraryTests
     {
-        private const string UsbAddr = "[T:usb][PID:0x1234][VID:0x5678][ADDR:1-2]";
-        private const string LanAddr = "[T:TCPIP][IP:127.0.0.1][PORT:5025]";
-        private const string UsbNode = "UTG2025A|SG|SN001|" + UsbAddr;
-        private const string LanNode = "UTP3305S|POWER|SN002|" + LanAddr;
-
         private static string ReadText(ucisgcom com, string cmd)
         {
             byte[] buf = new byte[64];
@@ -24,9 +19,9 @@ namespace Tests
         [Fact]
         public void Session_WriteThenQuery_AnswersTheKeptValue()
         {
-            Native.SetNodes(UsbNode);
+            Native.SetNodes(Native.UsbNode);
             ucisgcom com = new ucisgcom();
-            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
             Assert.True(com.Write(":SOURce1:VOLTage 5.5;VSET2:3.3", 1000) >= 0);
 
             Assert.Equal("5.5", ReadText(com, ":SOURce1:VOLTage?"));
@@ -48,7 +43,7 @@ namespace Tests
             Assert.Equal((int)UciStatus.Connect_InvalidAddress, com.Open("127.0.0.1", 1000));
             Assert.False(string.IsNullOrEmpty(UCIInterop.GetLastError()));
 
-            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
             Assert.Null(ReadText(com, "NEVERSET?"));
             com.Close();
             Assert.Equal((int)UciStatus.Invalid_Session, com.Write("VSET1:1", 1000));
@@ -58,7 +53,7 @@ namespace Tests
         [Fact]
         public void QueryAllConnections_ListsTheNodesOfTheAskedKind()
         {
-            Native.SetNodes(UsbNode + ";" + LanNode);
+            Native.SetNodes(Native.UsbNode + ";" + Native.LanNode);
             Node[] nodes = new Node[8];
             UInt32 count = 0;
             QParams all = new QParams { Type = QueryNodeType.LAN | QueryNodeType.USB, TimeOut = 1000 };
@@ -66,7 +61,7 @@ namespace Tests
             Assert.Equal(2u, count);
             Assert.Equal(QueryNodeType.UCI_USB, nodes[0].Type);
             Assert.Equal("UTG2025A", nodes[0].Name);
-            Assert.Equal(UsbAddr, nodes[0].UCIAddr);
+            Assert.Equal(Native.UsbAddr, nodes[0].UCIAddr);
             Assert.Equal(0x1234, nodes[0].USB.PID);
             Assert.Equal("1-2", nodes[0].USB.Addr);
             Assert.Equal("127.0.0.1", nodes[1].LAN.IP);
@@ -83,20 +78,20 @@ namespace Tests
         [Fact]
         public void DeviceChange_ReachesDeviceChangeEvent_AndBreaksTheSession()
         {
-            Native.SetNodes(UsbNode);
+            Native.SetNodes(Native.UsbNode);
             ucisgcom com = new ucisgcom();
-            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
             UCIInterop.SetAttribute(UCIInterop.InvalidSession, "lang:0;devchange:1;", null, 0);
             List<DevChangeArgs> events = new List<DevChangeArgs>();
             com.DeviceChangeEvent += (s, e) => events.Add(e);
 
-            Native.SetNodes(UsbNode + ";" + LanNode);
+            Native.SetNodes(Native.UsbNode + ";" + Native.LanNode);
             com.Write("local:2", 1000);
             Assert.Equal(USBChangeEvent.PLUGIN, Assert.Single(events).Event);
             Assert.Equal("UTP3305S", events[0].DevName);
 
             events.Clear();
-            Native.SetNodes(LanNode);
+            Native.SetNodes(Native.LanNode);
             Assert.Equal(UciStatus.WriteDataFail, com.ReadScreen(new byte[16], 1000));
             DevChangeArgs removed = Assert.Single(events);
             Assert.Equal(USBChangeEvent.Removed, removed.Event);
@@ -104,7 +99,7 @@ namespace Tests
             Assert.Equal(0x5678, removed.VID);
 
             events.Clear();
-            Native.SetNodes(LanNode + ";" + UsbNode);
+            Native.SetNodes(Native.LanNode + ";" + Native.UsbNode);
             Assert.True(com.Write("local:2", 1000) >= 0);
             Assert.Contains(events, e => e.Event == USBChangeEvent.DeviceOpend);
             com.Close();
@@ -117,7 +112,7 @@ namespace Tests
             string path = Path.GetTempFileName();
             File.WriteAllBytes(path, new byte[2500]);
             ucisgcom com = new ucisgcom();
-            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
             List<int> frames = new List<int>();
             int cancelAt = 0;
             com.FileTranfer += (s, e) =>
@@ -143,7 +138,7 @@ namespace Tests
         {
             string path = Path.GetTempFileName();
             ucisgcom com = new ucisgcom();
-            Assert.True(com.Open(UsbAddr, 1000) >= 0);
+            Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
             com.Write("bmp BM0123", 1000);
             ucisgcom.BitmapFileSize = 6;
             Assert.True(com.CaptureScreen(path));
