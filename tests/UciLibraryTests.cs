@@ -76,33 +76,30 @@ namespace Tests
         }
 
         [Fact]
-        public void DeviceChange_ReachesDeviceChangeEvent_AndBreaksTheSession()
+        public void DeviceChange_AsAppTakesIt_InsertedReachesTheClosedSession()
         {
             Native.SetNodes(Native.UsbNode);
             ucisgcom com = new ucisgcom();
             Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
-            UCIInterop.SetAttribute(UCIInterop.InvalidSession, "lang:0;devchange:1;", null, 0);
+            UCIInterop.SetAttribute(UCIInterop.InvalidSession, "lang:en-US;devchange:1;", null, 0);
             List<DevChangeArgs> events = new List<DevChangeArgs>();
             com.DeviceChangeEvent += (s, e) => events.Add(e);
 
-            Native.SetNodes(Native.UsbNode + ";" + Native.LanNode);
-            com.Write("local:2", 1000);
-            Assert.Equal(USBChangeEvent.PLUGIN, Assert.Single(events).Event);
-            Assert.Equal("UTP3305S", events[0].DevName);
-
-            events.Clear();
-            Native.SetNodes(Native.LanNode);
+            Native.SetNodes(string.Empty);
             Assert.Equal(UciStatus.WriteDataFail, com.ReadScreen(new byte[16], 1000));
             DevChangeArgs removed = Assert.Single(events);
             Assert.Equal(USBChangeEvent.Removed, removed.Event);
             Assert.Equal(0x1234, removed.PID);
             Assert.Equal(0x5678, removed.VID);
 
-            events.Clear();
-            Native.SetNodes(Native.LanNode + ";" + Native.UsbNode);
-            Assert.True(com.Write("local:2", 1000) >= 0);
-            Assert.Contains(events, e => e.Event == USBChangeEvent.DeviceOpend);
+            // App closes the removed device's session and waits on the same object.
             com.Close();
+            events.Clear();
+            Native.SetNodes(Native.UsbNode);
+            com.Write("local:2", 1000);
+            DevChangeArgs inserted = Assert.Single(events);
+            Assert.Equal(USBChangeEvent.Inserted, inserted.Event);
+            Assert.Equal("UTG2025A", inserted.DevName);
             UCIInterop.SetAttribute(UCIInterop.InvalidSession, "devchange:0;", null, 0);
         }
 

@@ -565,6 +565,11 @@ namespace Virtual_Console
             {
                 case USBChangeEvent.Inserted:
                     this.ReConnectDevice();
+                    // As after the timer's reconnect: the windows take up the new session.
+                    if (this._screenViewPanel != null && !this._screenViewPanel.IsConnectError)
+                    {
+                        this._screenViewPanel.InitView();
+                    }
                     break;
                 case USBChangeEvent.Removed:
                     MessageBox.Show("Removed");

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
-using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using uci;
 using Virtual_Console.Model;
@@ -40,8 +37,8 @@ namespace Virtual_Console
         }
 
         /// <summary>
-        /// Raised when a USB device arrives while the panel is disconnected (see
-        /// OnSourceInitialized); App handles it like its session's own device changes.
+        /// App handles it like SGCOM's own device changes; those reach App through SGCOM, even
+        /// after a removal closed it, so the window raises none of its own.
         /// </summary>
         public event EventHandler<DevChangeArgs> DeviceChangeEvent;
 
@@ -208,87 +205,6 @@ namespace Virtual_Console
                 return;
             OnKeyboardDown(key);
             e.Handled = true;
-        }
-        #endregion
-
-        #region Device change
-        // A closed ucisgcom session raises no more events, so once App has dropped a removed
-        // device's session nothing would tell it the device is back. The window asks Windows for
-        // USB arrivals instead and reports them while the panel is disconnected.
-        private const int WM_DEVICECHANGE = 0x0219;
-        private const int DBT_DEVICEARRIVAL = 0x8000;
-        private const int DBT_DEVTYP_DEVICEINTERFACE = 5;
-        /// <summary>
-        /// Byte offset of dbcc_name in DEV_BROADCAST_DEVICEINTERFACE.
-        /// </summary>
-        private const int DeviceNameOffset = 28;
-        private static readonly Guid GUID_DEVINTERFACE_USB_DEVICE = new Guid("A5DCBF10-6530-11D2-901F-00C04FB951ED");
-
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private struct DevBroadcastDeviceInterface
-        {
-            public int Size;
-            public int DeviceType;
-            public int Reserved;
-            public Guid ClassGuid;
-            public char Name;
-        }
-
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        private static extern IntPtr RegisterDeviceNotification(IntPtr recipient, ref DevBroadcastDeviceInterface filter, int flags);
-
-        [DllImport("user32.dll")]
-        private static extern bool UnregisterDeviceNotification(IntPtr handle);
-
-        private IntPtr _devNotify = IntPtr.Zero;
-
-        protected override void OnSourceInitialized(EventArgs e)
-        {
-            base.OnSourceInitialized(e);
-            HwndSource source = (HwndSource)PresentationSource.FromVisual(this);
-            DevBroadcastDeviceInterface filter = new DevBroadcastDeviceInterface();
-            filter.Size = Marshal.SizeOf(typeof(DevBroadcastDeviceInterface));
-            filter.DeviceType = DBT_DEVTYP_DEVICEINTERFACE;
-            filter.ClassGuid = GUID_DEVINTERFACE_USB_DEVICE;
-            _devNotify = RegisterDeviceNotification(source.Handle, ref filter, 0);
-            source.AddHook(WndProc);
-        }
-
-        protected override void OnClosed(EventArgs e)
-        {
-            if (_devNotify != IntPtr.Zero)
-            {
-                UnregisterDeviceNotification(_devNotify);
-                _devNotify = IntPtr.Zero;
-            }
-            base.OnClosed(e);
-        }
-
-        /// <summary>
-        /// The arrival names the device as "\\?\USB#VID_5678&amp;PID_1234#...", which gives the ids
-        /// App compares with the connected instrument's. Only USB connections are concerned.
-        /// </summary>
-        private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
-        {
-            if (msg != WM_DEVICECHANGE || wParam.ToInt32() != DBT_DEVICEARRIVAL || lParam == IntPtr.Zero)
-                return IntPtr.Zero;
-            if (DeviceChangeEvent == null || !PanelVM.IsConnectError || AppSetting.DevParams.COMType != COMType.USB)
-                return IntPtr.Zero;
-            if (Marshal.ReadInt32(lParam, 4) != DBT_DEVTYP_DEVICEINTERFACE)
-                return IntPtr.Zero;
-
-            string name = Marshal.PtrToStringUni(IntPtr.Add(lParam, DeviceNameOffset));
-            Match ids = Regex.Match(name ?? string.Empty, "VID_([0-9A-Fa-f]{4})&PID_([0-9A-Fa-f]{4})");
-            if (!ids.Success)
-                return IntPtr.Zero;
-
-            DevChangeArgs args = new DevChangeArgs();
-            args.Event = USBChangeEvent.Inserted;
-            args.VID = Convert.ToUInt16(ids.Groups[1].Value, 16);
-            args.PID = Convert.ToUInt16(ids.Groups[2].Value, 16);
-            args.DevName = AppSetting.DevParams.BuildInName;
-            DeviceChangeEvent(this, args);
-            return IntPtr.Zero;
         }
         #endregion
     }

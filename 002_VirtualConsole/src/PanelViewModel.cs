@@ -640,7 +640,7 @@ namespace Virtual_Console
             return App.SGCOM.CaptureScreen(path);
         }
 
-        private void InitView()
+        public void InitView()
         {
             if (ReConnectDone != null)
             {

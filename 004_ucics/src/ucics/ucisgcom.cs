@@ -28,13 +28,18 @@ namespace uci
         /// </summary>
         private static UCIInterop.uciNotify _notify;
         private static readonly List<ucisgcom> _openSessions = new List<ucisgcom>();
+        /// <summary>
+        /// Device changes go to the instance that opened last, closed or not, so the owner of a
+        /// removed device hears when it is back; file transfers go to their open session.
+        /// </summary>
+        private static ucisgcom _lastOpened;
 
         private static int OnNotify(ref UCIMSG msg)
         {
             ucisgcom[] sessions;
             lock (_openSessions)
             {
-                sessions = _openSessions.ToArray();
+                sessions = msg.Message == UCIWPARAM.DUR_FILE_TRANSFER || _lastOpened == null ? _openSessions.ToArray() : new ucisgcom[] { _lastOpened };
             }
             int ret = 0;
             foreach (ucisgcom com in sessions)
@@ -102,6 +107,7 @@ namespace uci
                 _session = session;
                 lock (_openSessions)
                 {
+                    _lastOpened = this;
                     _openSessions.Add(this);
                 }
             }
@@ -109,7 +115,7 @@ namespace uci
         }
 
         /// <summary>
-        /// Safe to call twice; a closed session raises no more events.
+        /// Safe to call twice; a closed session raises no more file-transfer events.
         /// </summary>
         public void Close()
         {
