@@ -111,16 +111,18 @@ namespace Tests
             ucisgcom com = new ucisgcom();
             Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
             List<int> frames = new List<int>();
-            int cancelAt = 0;
+            int cancelAt = 0, frameSum = 0;
+            // Nothing asserts inside the handler: it runs inside the native callback.
             com.FileTranfer += (s, e) =>
             {
                 frames.Add(e.FrameCount);
-                Assert.Equal(3, e.FrameSum);
+                frameSum = e.FrameSum;
                 if (e.FrameCount == cancelAt) e.Return = -1;
             };
 
             Assert.True(com.WriteARBFile(path, SGCHNo.CH2, ARBWriteMode.ARB_LOAD_CARRIER_FILE, FileMedium.FM_RAM, 1000) >= 0);
             Assert.Equal(new[] { -1, 1, 2, 3 }, frames);
+            Assert.Equal(3, frameSum);
 
             frames.Clear();
             cancelAt = 1;

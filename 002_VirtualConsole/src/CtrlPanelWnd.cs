@@ -144,8 +144,8 @@ namespace Virtual_Console
         }
 
         /// <summary>
-        /// Opens the More window over this one; its screenshot folder becomes the one
-        /// CaptureScreenToFile uses.
+        /// Opens the More window over this one; the screenshot folder chosen there becomes the one
+        /// CaptureScreenToFile uses when it closes.
         /// </summary>
         protected void OnShowMoreWnd()
         {
@@ -153,7 +153,6 @@ namespace Virtual_Console
             moreWnd.Owner = this;
             moreWnd.UpdateScreen += (sender, e) => UpdateView();
             moreWnd.ShowDialog();
-            AppSetting.ScreenShotDir = Properties.Settings.Default.ScreenShotDirPath;
         }
 
         protected void OnBtnMinWnd_Click(object sender, RoutedEventArgs e)

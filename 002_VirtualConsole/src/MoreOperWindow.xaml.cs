@@ -306,6 +306,7 @@ namespace Virtual_Console
              // window opens with the same values.
              Virtual_Console.Properties.Settings.Default.ARBLoadModeIndex = ARBLoadModeIndex;
              Virtual_Console.Properties.Settings.Default.ScreenShotDirPath = u_selectFolderScreenShot.Path;
+             AppSetting.ScreenShotDir = u_selectFolderScreenShot.Path;
             Virtual_Console.Properties.Settings.Default.LastARBFilePath = u_selectfileARB.Path;
             Virtual_Console.Properties.Settings.Default.AUTO_CONNECT = AutoConnect;
             Virtual_Console.Properties.Settings.Default.ARBLoadChannelIndex = ARBLoad_Channel_Index;

@@ -562,12 +562,13 @@ namespace DeviceManager
         }
 
         /// <summary>
-        /// Invoked by QueryNodes when a query finishes. Serial ports are refreshed first, because
-        /// the return on zero USB and LAN results would otherwise skip them.
+        /// Invoked by QueryNodes when a query finishes; the status line shows the counts found.
+        /// Serial ports are refreshed first, because the return on zero USB and LAN results would
+        /// otherwise skip them.
         /// </summary>
         private void RefreshTree(ref QueryArgs args)
         {
-            tips.Text = "";
+            ShowQueryResult(ref args);
             //刷新所有的串口
             RefreshTree_UART();
             if (args.USBCount + args.LANCount == 0)

@@ -76,6 +76,11 @@ namespace Virtual_Console.View
             InitializeComponent();
             this.DataContext = this;
             _custdata = new ObservableCollection<TimerData>();
+            u_dgTimer.ItemsSource = _custdata;
+            u_dgTimer.RowEditEnding += dgTimer_RowEditEnding;
+            u_dgTimer.InitializingNewItem += dgTimer_InitializingNewItem;
+            u_dgTimer.UnloadingRow += dgTimer_UnloadingRow;
+            u_dgTimer.LoadingRow += dgTimer_LoadingRow;
             CurSelTabItem = TabItems.PropSetting;
             u_tabSetting.Tag = TabItems.PropSetting;
             u_tabVoltageWaveform.Tag = TabItems.VoltageWaveform;

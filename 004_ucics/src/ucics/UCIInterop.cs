@@ -193,6 +193,7 @@ namespace uci
                         // laid out contiguously in native form.
                         tmpPtr = IntPtr.Add(tmpPtr, nsize);
                     }
+                    GC.KeepAlive(nmp);
                 }
             }
             catch (Exception)
