@@ -47,20 +47,19 @@ namespace Tests
         }
 
         [Fact]
-        public void Utp3303c_SetParamThenQueryValue_ReadsTheSettingBack()
+        public void Utp3303c_StatusRead_AsPowerAppSyncsIt_GivesTheFirstByte()
         {
+            Instrument device = new Instrument();
+            Assert.True(device.Open(Addr, 1000) >= 0);
             uci_utp3303c com = new uci_utp3303c();
             Assert.True(com.Open(Addr, 1000) >= 0);
+            device.Keep("STATUS", new byte[] { 0x25, 0x01 });
 
-            // PowerApp's set and read-back of CH1's voltage.
-            Assert.True(com.SetParam("VSET1:12.50"));
-            double v;
-            Assert.True(com.QueryValue("VSET1?", 500, out v, 2));
-            Assert.Equal(12.5, v);
-            byte first = 0;
-            Assert.True(com.QueryValue("VSET1?", 500, ref first));
-            Assert.Equal((byte)'1', first);
+            byte status = 0;
+            Assert.True(com.QueryValue("STATUS?", 50, ref status));
+            Assert.Equal(0x25, status);
             com.Close();
+            device.Close();
         }
 
         [Fact]

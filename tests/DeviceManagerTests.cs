@@ -52,6 +52,8 @@ namespace Tests
             Assert.Equal((int)QueryClass.LAN | (int)QueryClass.USB, result.QueryTypeFlags);
             Assert.Equal(new[] { "UTG2025A", "UTP3305S" }, query.Nodes.Select(n => n.COMInfo.Name));
             Assert.Equal(Native.UsbAddr, query.Nodes[0].COMInfo.UCIAddr);
+            Assert.Equal(0x1234, query.Nodes[0].COMInfo.USB.PID);
+            Assert.Equal("1-2", query.Nodes[0].COMInfo.USB.Addr);
             Assert.Equal("UTG2025A", query.Nodes[0].DisplayName);
             Assert.Equal("POWER", query.Nodes[1].COMInfo.DevType);
 
@@ -59,7 +61,10 @@ namespace Tests
             ui.RunPosted();
             Assert.Equal(1, result.LANCount);
             Assert.Equal(0, result.USBCount);
-            Assert.Equal("127.0.0.1", Assert.Single(query.Nodes).COMInfo.LAN.IP);
+            Node lan = Assert.Single(query.Nodes).COMInfo;
+            Assert.Equal("127.0.0.1", lan.LAN.IP);
+            Assert.Equal(5025, lan.LAN.Port);
+            Assert.Equal("SN002", lan.SN);
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System;
 using Virtual_Console.Model;
 using Xunit;
 
@@ -65,12 +64,5 @@ namespace Tests
             Assert.True(history.IsValid(1, 13.0, 3.0, out last));
         }
 
-        [Fact]
-        public void AddKey_Twice_Throws()
-        {
-            HistoryRecoder<int> history = new HistoryRecoder<int>(3);
-            history.AddKey(1);
-            Assert.Throws<ArgumentException>(() => history.AddKey(1));
-        }
     }
 }

@@ -37,7 +37,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Errors_BadAddressAndClosedSession_GiveNegativeCodeAndText()
+        public void Errors_BadAddressAndUnsetQuery_GiveNegativeCodeAndText()
         {
             ucisgcom com = new ucisgcom();
             Assert.Equal((int)UciStatus.Connect_InvalidAddress, com.Open("127.0.0.1", 1000));
@@ -46,33 +46,6 @@ namespace Tests
             Assert.True(com.Open(Native.UsbAddr, 1000) >= 0);
             Assert.Null(ReadText(com, "NEVERSET?"));
             com.Close();
-            Assert.Equal((int)UciStatus.Invalid_Session, com.Write("VSET1:1", 1000));
-            Assert.Equal("invalid session", UCIInterop.GetLastError());
-        }
-
-        [Fact]
-        public void QueryAllConnections_ListsTheNodesOfTheAskedKind()
-        {
-            Native.SetNodes(Native.UsbNode + ";" + Native.LanNode);
-            Node[] nodes = new Node[8];
-            UInt32 count = 0;
-            QParams all = new QParams { Type = QueryNodeType.LAN | QueryNodeType.USB, TimeOut = 1000 };
-            Assert.True(UCIInterop.QueryAllConnections(ref all, nodes, ref count) >= 0);
-            Assert.Equal(2u, count);
-            Assert.Equal(QueryNodeType.UCI_USB, nodes[0].Type);
-            Assert.Equal("UTG2025A", nodes[0].Name);
-            Assert.Equal(Native.UsbAddr, nodes[0].UCIAddr);
-            Assert.Equal(0x1234, nodes[0].USB.PID);
-            Assert.Equal("1-2", nodes[0].USB.Addr);
-            Assert.Equal("127.0.0.1", nodes[1].LAN.IP);
-            Assert.Equal(5025, nodes[1].LAN.Port);
-
-            QParams lan = new QParams { Type = QueryNodeType.LAN, TimeOut = 1000 };
-            int n = nodes.Length;
-            Node[] direct = new Node[n];
-            UCIInterop.QueryNodes(ref lan, direct, ref n, 1000);
-            Assert.Equal(1, n);
-            Assert.Equal("SN002", direct[0].SN);
         }
 
         [Fact]

@@ -13,7 +13,6 @@ namespace VisaService
         #region VISA library
 
         private const int VI_SUCCESS = 0;
-        private const int VI_SUCCESS_MAX_CNT = 0x3FFF0006;
         private const uint VI_NULL = 0;
 
         [DllImport("visa32.dll")]
@@ -24,9 +23,6 @@ namespace VisaService
 
         [DllImport("visa32.dll")]
         private static extern int viWrite(uint vi, byte[] buf, uint cnt, out uint retCnt);
-
-        [DllImport("visa32.dll")]
-        private static extern int viRead(uint vi, byte[] buf, uint cnt, out uint retCnt);
 
         [DllImport("visa32.dll")]
         private static extern int viClose(uint vi);
@@ -66,14 +62,6 @@ namespace VisaService
         }
 
         /// <summary>
-        /// Sends a command as ASCII, for example "HEADER value" or "HEADER?".
-        /// </summary>
-        public int Write(string command)
-        {
-            return Write(Encoding.ASCII.GetBytes(command));
-        }
-
-        /// <summary>
         /// Sends the bytes as they are.
         /// </summary>
         public int Write(byte[] data)
@@ -94,35 +82,6 @@ namespace VisaService
             Buffer.BlockCopy(prefix, 0, message, 0, prefix.Length);
             Buffer.BlockCopy(data, 0, message, prefix.Length, data.Length);
             return Write(message);
-        }
-
-        /// <summary>
-        /// Sends a query and returns the whole reply without its trailing line end, or null when
-        /// the write or the read fails (for example when the instrument does not answer in time).
-        /// </summary>
-        public string Query(string command)
-        {
-            if (Write(command) < VI_SUCCESS)
-            {
-                return null;
-            }
-
-            StringBuilder reply = new StringBuilder();
-            byte[] buffer = new byte[1024];
-            uint count;
-            int status;
-            do
-            {
-                status = viRead(_session, buffer, (uint)buffer.Length, out count);
-                if (status < VI_SUCCESS)
-                {
-                    return null;
-                }
-                reply.Append(Encoding.ASCII.GetString(buffer, 0, (int)count));
-            }
-            while (status == VI_SUCCESS_MAX_CNT);
-
-            return reply.ToString().TrimEnd('\r', '\n');
         }
 
         /// <summary>
