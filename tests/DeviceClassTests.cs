@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using uci;
 using Virtual_Console.DataAccess;
@@ -43,6 +44,19 @@ namespace Tests
             byte[] raw = new byte[8];
             Assert.True(com.QueryValue(":SOURce1:VOLTage?", 500, raw));
             Assert.Equal("5.5", Encoding.ASCII.GetString(raw, 0, 3));
+
+            // The reply's '.' decimal reads the same on a PC whose culture writes ','.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(com.QueryValue(":SOURce1:VOLTage?\r\n", 500, out v));
+                Assert.Equal(5.5, v);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             com.Close();
         }
 

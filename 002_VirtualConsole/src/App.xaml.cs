@@ -148,8 +148,10 @@ namespace Virtual_Console
             try
             {
                 RegistryKey rootKey = Registry.CurrentUser;
-                RegistryKey language = rootKey.OpenSubKey(@"Software\TIM\GB", false);
-                lang = language.GetValue("LANG").ToString();
+                using (RegistryKey language = rootKey.OpenSubKey(@"Software\TIM\GB", false))
+                {
+                    lang = language.GetValue("LANG").ToString();
+                }
             }
             catch (Exception exp)
             {

@@ -49,15 +49,16 @@ namespace Virtual_Console {
 
     public static string GetScreenshotFilePath(string dir, string fileExt = ".bmp") {
       DateTime dt = DateTime.Now;
-      // The time part is hour, minute and millisecond, unpadded: hour 9, minute 5, millisecond 30
-      // give "9530". A null DisplayName becomes empty text.
-      string fn = string.Format("ScreenShot_{0}_{1}{2}{3}_{4}{5}{6}"
+      // The date and time are padded, down to the millisecond: 2024-03-07 09:05:04.030 gives
+      // "20240307_090504030". A null DisplayName becomes empty text.
+      string fn = string.Format("ScreenShot_{0}_{1}{2:D2}{3:D2}_{4:D2}{5:D2}{6:D2}{7:D3}"
           , DevParams.DisplayName
           , dt.Year
           , dt.Month
           , dt.Day
           , dt.Hour
           , dt.Minute
+          , dt.Second
           , dt.Millisecond);
       fn += fileExt;
       // An empty dir, such as the ScreenShotDir default, yields the bare file name, relative to

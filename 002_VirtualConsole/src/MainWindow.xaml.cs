@@ -604,10 +604,12 @@ namespace Virtual_Console
         }
 
         /// <summary>
-        /// Sends "local:1" with a 1000 ms timeout on close, only when a connection object exists.
+        /// Stops the LED timer, and sends "local:1" with a 1000 ms timeout on close, only when a
+        /// connection object exists.
         /// </summary>
         private void CtrlPanelWnd_Closed(object sender, EventArgs e)
         {
+            _TimerTriggerLED.Stop();
             if (App.SGCOM != null)
             {
                 App.SGCOM.Write("local:1", 1000);

@@ -206,12 +206,15 @@ namespace Virtual_Console
                 param.Path = u_selectfileARB.Path;
                 param.CH = CH;
                 param.Mode = ARB_Load_Mode;
-                // The handler is added on every download click and never removed here.
+                // The handler is attached for this transfer and detached when its write returns;
+                // no earlier call's error text is left to show.
                 App.SGCOM.FileTranfer += new EventHandler<FileTransferArgs>(SGCOM_FileTranfer);
+                _lastUCIError = null;
                 thread.Start(param);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                ShowCMDResult(false, Virtual_Console.Properties.Resources.TIPS_TRANSFER_ARB, ex.Message);
             }            
         }
 
@@ -223,8 +226,10 @@ namespace Virtual_Console
             uint waitTime = (uint)(String.Compare(AppSetting.DevParams.BuildInName, AppSetting.DevNames.SG_UTG2000B, true) == 0 ? 100000 : 30000);
             int r = App.SGCOM.WriteARBFile(param.Path, param.CH, param.Mode, FileMedium.FM_RAM, waitTime);
             // Read right after the write on the same worker thread, so the detail text belongs to
-            // this call; UI_FileProc shows it with the result.
+            // this call; UI_FileProc shows it with the result, or nothing if the last progress
+            // frame is shown before this line runs.
             _lastUCIError = uci.UCIInterop.GetLastError();
+            App.SGCOM.FileTranfer -= new EventHandler<FileTransferArgs>(SGCOM_FileTranfer);
             if (r >= 0)
             {
                 // On success the worker sends no result tip itself; the final progress frame does

@@ -26,7 +26,8 @@ namespace Virtual_Console
         {
             var imageSource = value as BitmapImage;
 
-            return imageSource.UriSource.AbsolutePath;
+            // The relative name Convert was given, or null when there is no image.
+            return imageSource == null ? null : imageSource.UriSource.OriginalString;
         }
     }
 }

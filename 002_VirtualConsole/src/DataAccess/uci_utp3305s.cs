@@ -156,8 +156,9 @@ namespace Virtual_Console.DataAccess
                         rd = System.Text.RegularExpressions.Regex.Replace(rd, @"[\r\n]", "");
 
                         // The result is true whenever the read succeeded. A reply that does not
-                        // parse leaves v at 0.
-                        double.TryParse(rd, out v);
+                        // parse leaves v at 0. The device writes '.' decimals whatever the PC's
+                        // culture.
+                        double.TryParse(rd, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v);
                         return true;
                     }
                 }

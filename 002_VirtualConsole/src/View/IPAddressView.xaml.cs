@@ -104,11 +104,13 @@ namespace Virtual_Console.View
             // Get the text before it is validated
             string lastStr = cur.Text;
             // Only the first change is examined, and only when it added characters. Deletions skip
-            // validation entirely and never move focus, so clearing a field leaves it empty.
+            // validation entirely and never move focus, so clearing a field leaves it empty. A
+            // typed '.' finishes the part; otherwise the length counts after validation, so a
+            // removed letter does not.
             if (list[0].AddedLength > 0)
             {
                 TextValidate(cur, list[0]);
-                if (IsTextBoxLostFocus(lastStr))
+                if (IsTextBoxLostFocus(lastStr.EndsWith(".") ? lastStr : cur.Text))
                 {
                     return true;
                 }
@@ -126,12 +128,12 @@ namespace Virtual_Console.View
             ushort index = 0;
 
             // Remove the added characters if the text is invalid
-            if (!UInt16.TryParse(tb.Text, out index))
+            if (!UInt16.TryParse(tb.Text, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out index))
             {
-                // Parsing fails on any non-digit or on values above 65535, so the inserted
-                // characters are removed and the caret is put where they were. For example, "12."
-                // becomes "12". Assigning Text raises TextChanged again, and the new text is
-                // validated once more.
+                // Parsing fails on any non-digit, including a space or sign, or on values above
+                // 65535, so the inserted characters are removed and the caret is put where they
+                // were. For example, "12." becomes "12". Assigning Text raises TextChanged again,
+                // and the new text is validated once more.
                 tb.Text = tb.Text.Remove(change.Offset, change.AddedLength);
                 tb.Select(change.Offset, 0);
             }
@@ -193,10 +195,11 @@ namespace Virtual_Console.View
                 return;
 
             // Condition 1: When current textbox input is finished and its text is not all selected,
-            //              nextBox is not empty, and the key is not an arrow key
+            //              nextBox is not empty, and the key is not an arrow key, Backspace or Delete
             if (IsTextBoxLostFocus(curBox.Text)
                 && curBox.SelectionLength != curBox.Text.Length && nextBox != null
-                && e.Key != Key.Right && e.Key != Key.Left && e.Key != Key.Up && e.Key != Key.Down)
+                && e.Key != Key.Right && e.Key != Key.Left && e.Key != Key.Up && e.Key != Key.Down
+                && e.Key != Key.Back && e.Key != Key.Delete)
             {
                 nextBox.Focus();
                 nextBox.SelectAll();

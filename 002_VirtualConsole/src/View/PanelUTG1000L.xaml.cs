@@ -408,7 +408,10 @@ namespace Virtual_Console.View
 
         private void Power_Click(object sender, RoutedEventArgs e)
         {
-            // The release command has to go out before the port is closed.
+            // The screen and lock timers stop first, so nothing reads the closed port or locks the
+            // instrument again. The release command has to go out before the port is closed.
+            _dispatcherTimer.Stop();
+            _locktimer.Stop();
             viewModel._COM.Write("local:1;", 1000);
             viewModel._COM.Close();
             this.Close();

@@ -218,7 +218,7 @@ namespace Virtual_Console.View
         private LineGraph _graphPowerCH3 = new LineGraph();
         /// <summary>
         /// The X coordinate of the next plotted point, one per plot tick. It is reset to 0 each
-        /// time the plot is started.
+        /// time the plot is cleared, so a second Run goes on after the points already drawn.
         /// </summary>
         private int index = 0;
 
@@ -243,7 +243,7 @@ namespace Virtual_Console.View
         private TimerItemViewModel _timerViewModel;
         private DelayerItemViewModel _delayerViewModel;
         private StorageItemViewModel _storageViewModel;
-        private List<MenuItem> _MX;
+        private List<MenuItem> _MX = new List<MenuItem>();
         /// <summary>
         /// The file dialog opened from the storage command. FileLoad uses it as the owner of its
         /// wait box, so it is null until a file list has been shown.
@@ -871,7 +871,11 @@ namespace Virtual_Console.View
         }
         protected override void OnClosed(EventArgs e)
         {
-            // Unlocks the front panel when the window closes. The command is sent twice in a row.
+            // The polling and plot timers stop, then the front panel is unlocked. The command is
+            // sent twice in a row.
+            _timeReadOut.Stop();
+            _timeUpdateView.Stop();
+            _timer.Stop();
             _COM.SetParam(string.Format(":SYSTem:LOCK OFF\r\n"));
             _COM.SetParam(string.Format(":SYSTem:LOCK OFF\r\n"));
             base.OnClosed(e);
@@ -992,7 +996,6 @@ namespace Virtual_Console.View
         /// </summary>
         private void ChannePlotterRun(ChartPlotter sender)
         {
-            index = 0;
             u_plotterHistory.Children.Remove(_graphCH1);
             u_plotterHistory.Children.Remove(_graphCH2);
             u_plotterHistory.Children.Remove(_graphCH3);
@@ -1106,12 +1109,13 @@ namespace Virtual_Console.View
             }
         }
         /// <summary>
-        /// Stops the tick and replaces the data sources with empty ones. The old graphs are
-        /// removed, so Run must be pressed to bind new graphs to the new sources.
+        /// Stops the tick and replaces the data sources with empty ones, starting X at 0 again. The
+        /// old graphs are removed, so Run must be pressed to bind new graphs to the new sources.
         /// </summary>
         private void menuClear_Click(object sender, RoutedEventArgs e)
         {
             _timer.Stop();
+            index = 0;
             u_plotterHistory.Children.Remove(_graphCH1);
             u_plotterHistory.Children.Remove(_graphCH2);
             u_plotterHistory.Children.Remove(_graphCH3);
@@ -1186,7 +1190,7 @@ namespace Virtual_Console.View
                 foreach (var stuff in _settingViewModel.LocationSource_CH3Output)
                 {
                     itemp = 0;
-                    if (double.TryParse(stuff.Code, out itemp))
+                    if (double.TryParse(stuff.Code, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out itemp))
                     {
                         if ((float)itemp == (float)temp)
                             _settingViewModel.SelectLocation_CH3Output = stuff;
@@ -1311,15 +1315,15 @@ namespace Virtual_Console.View
                 for (int i = 0; i < strArray.Length; ++i)
                 {
                     string[] str = strArray[i].Split(',');
-                    if (double.TryParse(str[0], out dtemp))
+                    if (double.TryParse(str[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dtemp))
                     {
                         _timerViewModel._timerdata[i].Voltage = dtemp;
                     }
-                    if (double.TryParse(str[1], out dtemp))
+                    if (double.TryParse(str[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dtemp))
                     {
                         _timerViewModel._timerdata[i].Current = dtemp;
                     }
-                    if (double.TryParse(str[2], out dtemp))
+                    if (double.TryParse(str[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dtemp))
                     {
                         _timerViewModel._timerdata[i].Time = dtemp;
                     }
@@ -1392,7 +1396,7 @@ namespace Virtual_Console.View
                 for (int i = 0; i < strArray.Length; ++i)
                 {
                     string[] str = strArray[i].Split(',');
-                    if (double.TryParse(str[0], out dtemp))
+                    if (double.TryParse(str[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dtemp))
                     {
                         _delayerViewModel._delayerdata[i].Time = dtemp;
                     }
@@ -1458,7 +1462,7 @@ namespace Virtual_Console.View
                 }
                 if(strArray.Length == 2)
                 {
-                    if(double.TryParse(strArray[1],out dtemp))
+                    if(double.TryParse(strArray[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dtemp))
                     {
                         _delayerViewModel.StopWhenVar = dtemp;
                     }

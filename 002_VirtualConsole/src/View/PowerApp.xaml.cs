@@ -227,9 +227,7 @@ namespace Virtual_Console.View
         }
 
         /// <summary>
-        /// Returns 0 when the query fails. A caller such as TgButtonClick passes that 0 straight to
-        /// SyncStatus_UI, which then shows CC on both channels, independent mode and every switch
-        /// off. _threadStatus stays unchanged on failure.
+        /// Returns 0 when the query fails; _threadStatus stays unchanged on failure.
         /// </summary>
         private byte SyncDevice_Status(int timeout = 50)
         {
@@ -321,12 +319,15 @@ namespace Virtual_Console.View
         {
         }
         /// <summary>
-        /// _isUpdate is cleared first so the polling loop stops. LOCK0 is sent twice before the
-        /// window closes to hand the device back to local control.
+        /// _isUpdate is cleared and the timers stopped first so the polling stops. LOCK0 is sent
+        /// twice before the window closes to hand the device back to local control.
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
             _isUpdate = false;
+            _timeReadOut.Stop();
+            _timeUpdateView.Stop();
+            _timer.Stop();
             _COM.SetParam(string.Format("LOCK0"), 3);
             _COM.SetParam(string.Format("LOCK0"), 3);            
             base.OnClosed(e);
@@ -426,11 +427,10 @@ namespace Virtual_Console.View
         /// <summary>
         /// The old graphs are removed before new ones are added, and Tick is detached before it is
         /// attached. Pressing Run again then neither doubles the lines nor doubles the sampling
-        /// rate. The sample index restarts at 0.
+        /// rate. The sample index goes on; Clear restarts it at 0.
         /// </summary>
         private void ChanneVoltagePlotterRun(ChartPlotter sender)
         {
-            i = 0;
 
             u_plotterHistory.Children.Remove(_graphCH1);
             u_plotterHistory.Children.Remove(_graphCH2);
@@ -531,11 +531,12 @@ namespace Virtual_Console.View
         }
         /// <summary>
         /// The graphs are removed and the data sources replaced, so the next Run starts with empty
-        /// series. Clear also closes _cpuPerformance.
+        /// series at sample 0. Clear also closes _cpuPerformance.
         /// </summary>
         private void menuClear_Click(object sender, RoutedEventArgs e)
         {
             _timer.Stop();
+            i = 0;
             u_plotterHistory.Children.Remove(_graphCH1);
             u_plotterHistory.Children.Remove(_graphCH2);
             _dataSource = new ObservableDataSource<Point>();
@@ -841,8 +842,7 @@ namespace Virtual_Console.View
             {
                 return;
             }        
-            // Every exception in the set-and-verify path is swallowed, so a communication fault
-            // leaves the field showing the typed value with no tip.
+            // An exception in the set-and-verify path is shown as a red tip.
             try
             {                
                 UIBinding uiBindng;
@@ -904,8 +904,9 @@ namespace Virtual_Console.View
                     #endregion check   
                 }                
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SetTips(ex.Message, 3000).Foreground = Brushes.Red;
             }
         }
         /// <summary>
@@ -986,7 +987,7 @@ namespace Virtual_Console.View
         /// <summary>
         /// After a successful set, the device gets 200 ms to apply the change before the status
         /// byte is read back. That keeps the toggles in line with the device's real state instead
-        /// of the click.
+        /// of the click; if the read fails, the last status read is shown.
         /// </summary>
         private void TgButtonClick(object sender, RoutedEventArgs e)
         {
@@ -998,7 +999,8 @@ namespace Virtual_Console.View
             if (isOk)
             {
                 Thread.Sleep(200);
-                SyncStatus_UI(SyncDevice_Status());
+                SyncDevice_Status();
+                SyncStatus_UI(_threadStatus.Status);
             }
             // After a change in tracking mode, CH1's controls are enabled or disabled, and CH2's
             // settings are mirrored into CH1.

@@ -449,8 +449,9 @@ namespace Virtual_Console.View
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
+                ShowMessage(Properties.Resources.STR_TIPS_CAPSCREEN_FAILED, Properties.Resources.STR_TITLE_ERROR, MessageType.Error);
             }
         }
 

@@ -105,7 +105,8 @@ namespace Virtual_Console.ViewResource
 
         /// <summary>
         /// A new message is shown only if its severity is at least as high as the one shown now:
-        /// Information yields to Warning or Error, Warning only to Error, Error to anything.
+        /// Information yields to Information, Warning or Error, Warning to Warning or Error, Error
+        /// to anything.
         /// </summary>
         public void ShowMessage(string message, string caption, MessageType type)
         {
@@ -113,6 +114,7 @@ namespace Virtual_Console.ViewResource
             {
                 switch (type)
                 {
+                    case MessageType.Information:
                     case MessageType.Warning:
                     case MessageType.Error:
                         ShowMesValue(message, caption, type);
@@ -123,6 +125,7 @@ namespace Virtual_Console.ViewResource
             {
                 switch (type)
                 {
+                    case MessageType.Warning:
                     case MessageType.Error:
                         ShowMesValue(message, caption, type);
                         break;
