@@ -344,11 +344,9 @@ namespace SG_COM_LIB
             } else if (header == STR_COM_NET) {     //使用网口通讯
 
                 COMType = COMType.Net;
-                // An already-open network link is closed and true is returned without reconnecting
-                // or updating AddrConnect.
+                // An already-open network link is closed before the new one is opened.
                 if (_com_net != null && _com_net.IsConnectOK) {
                     _com_net.Disconnet();
-                    return true;
                 }
 
                 _com_net = new COM_NET();
@@ -382,8 +380,8 @@ namespace SG_COM_LIB
             } else { // further COM Type
                 throw new COMTypeExpception(header);
             }
-            // Stored so ReConnect can replay the same string; it is not updated on the early
-            // return or on exceptions.
+            // Stored so ReConnect can replay the same string; it is not updated when DHCP finds no
+            // address or on exceptions.
             AddrConnect = addr;
             return ret;
         }
