@@ -55,8 +55,8 @@ namespace DeviceManager
             }
             set
             {
-                if (value != _ItemARBEditor)
-                    value = _ItemARBEditor;
+                if (value != _ItemWaveAnalysis)
+                    _ItemWaveAnalysis = value;
             }
         }
 
@@ -69,7 +69,7 @@ namespace DeviceManager
             set
             {
                 if (value != _ItemARBEditor)
-                    value = _ItemARBEditor;
+                    _ItemARBEditor = value;
             }
         }
 
@@ -257,13 +257,13 @@ namespace DeviceManager
                 {
                     case AppType.Panel:
                     case AppType.ControlApp:
-                        // Arguments are space-separated without quoting, so a name or display name
-                        // containing a space splits into extra arguments for the started program.
-                        info.Arguments = string.Format(@"{0} {1} {2} {3}",
-                           node.COMInfo.UCIAddr,
-                           node.COMInfo.Name,
-                           node.DisplayName,
-                           node.SaleWay);
+                        // Each value is one argument, quoted as needed, so a name or display name
+                        // may contain spaces; an empty sale way is left out, as before.
+                        info.ArgumentList.Add(node.COMInfo.UCIAddr);
+                        info.ArgumentList.Add(node.COMInfo.Name);
+                        info.ArgumentList.Add(node.DisplayName);
+                        if (!string.IsNullOrEmpty(node.SaleWay))
+                            info.ArgumentList.Add(node.SaleWay);
                         break;
                     case AppType.CommandWnd:
                         break;
@@ -327,8 +327,8 @@ namespace DeviceManager
         }
 
         /// <summary>
-        /// Closes every process whose name matches a recorded entry, including same-named ones this
-        /// window did not start, then forgets all entries.
+        /// Closes every process this window started (a recorded name and ID), leaving same-named
+        /// ones started elsewhere, then forgets all entries.
         /// </summary>
         private void CloseAllProc()
         {
@@ -337,6 +337,8 @@ namespace DeviceManager
                 Process[] procList = Process.GetProcessesByName(args.ProcName);
                 foreach (Process p in procList)//关闭所有的子进程
                 {
+                    if (p.Id != args.ProcessID)
+                        continue;
                     p.CloseMainWindow();
                     p.Close();
                 }
@@ -386,9 +388,10 @@ namespace DeviceManager
             {
                 // WM_NCHITTEST packs screen X in the low 16 bits and Y in the high 16 bits of
                 // lParam, e.g. 0x00C80064 gives X=100, Y=200.
-                int X = lParam.ToInt32() & 0xFFFF;
+                // Both are signed, as on a monitor left of or above the primary one.
+                int X = (short)(lParam.ToInt32() & 0xFFFF);
 
-                int Y = lParam.ToInt32() >> 16;
+                int Y = (short)(lParam.ToInt32() >> 16);
 
                 System.Windows.Point screenPoint = new System.Windows.Point(X, Y);
 
@@ -418,11 +421,11 @@ namespace DeviceManager
                 MessageBox.Show(DeviceManager.Properties.Resources.TIPS_CHOOSE_QUERY_NODE_FIRST);
                 return;
             }
-            // COM is excluded here although the Query button is enabled for it; a COM query is
-            // only started from its context menu.
+            // The same four category nodes the Query button is enabled for.
             if (item != u_treeQueryAll &&
                 item != u_treeLAN &&
-                item != u_treeUSB)
+                item != u_treeUSB &&
+                item != u_treeCOM)
                 return;
             OnQueryNodes((QueryClass)item.Tag);
         }
@@ -711,13 +714,27 @@ namespace DeviceManager
         private void itemWa_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Console.WriteLine("WA");
-            Process.Start(new ProcessStartInfo(_Module.PathWaveAnalysisApp){WindowStyle = ProcessWindowStyle.Maximized});
+            try
+            {
+                Process.Start(new ProcessStartInfo(_Module.PathWaveAnalysisApp){WindowStyle = ProcessWindowStyle.Maximized});
+            }
+            catch (Win32Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void itemARB_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Console.WriteLine("ARB");
-            Process.Start(new ProcessStartInfo(_Module.PathARBEditor) {WindowStyle = ProcessWindowStyle.Maximized});
+            try
+            {
+                Process.Start(new ProcessStartInfo(_Module.PathARBEditor) {WindowStyle = ProcessWindowStyle.Maximized});
+            }
+            catch (Win32Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         /// <summary>
