@@ -156,8 +156,6 @@ namespace uci
         {
             // Rejecting here avoids indexing n[0] for the size and allocating a zero-byte buffer.
             if (n == null || n.Length == 0) return (int)UciStatus.Args_Invalid;
-            // Stays 0 if an exception is thrown before the query, so such a failure reports as
-            // success.
             int ret = 0;
             try
             {
@@ -198,8 +196,9 @@ namespace uci
             }
             catch (Exception)
             {
+                ret = (int)UciStatus.UCI_ERR;
             }
-            // Any exception is swallowed, so the caller sees only the last native return value.
+            // An exception, before or after the native call, reports as the library's unknown error.
             return ret;
         }
     }
