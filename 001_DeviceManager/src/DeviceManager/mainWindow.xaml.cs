@@ -197,7 +197,7 @@ namespace DeviceManager
             Console.WriteLine(uiElement.ToString());
             TreeViewItem contentControl = uiElement as TreeViewItem;
             Console.WriteLine("Item header : {0} tag : {1}", contentControl.Header, contentControl.Tag);
-            // Only device nodes carry a COMNode in Tag; items created by CofingCOMPort have no Tag
+            // Only device nodes carry a COMNode in Tag; items created by ConfigCOMPort have no Tag
             // and leave here without action.
             COMNode node = contentControl.Tag as COMNode;
             if (node == null)
@@ -223,7 +223,7 @@ namespace DeviceManager
                     break;
                 case AppType.Setting:
                     {
-                        CofingCOMPort();
+                        ConfigCOMPort();
                         return;
                     }                    
             }
@@ -627,8 +627,7 @@ namespace DeviceManager
                 {
                     if (!string.IsNullOrEmpty(node.COMInfo.SN))
                         item.Header += string.Format(":{0}", node.COMInfo.SN);
-                    // Status -1014 is shown as Busy.
-                    if (node.COMInfo.Status == -1014)
+                    if (node.COMInfo.Status == (int)uci.UciStatus.Busy)
                         item.Header += ":Busy";
                     item.Header += ")";
                 }
@@ -741,7 +740,7 @@ namespace DeviceManager
         /// A port added here gets the COM menu but no COMNode Tag, so running a program from it
         /// returns without action.
         /// </summary>
-        private void CofingCOMPort()
+        private void ConfigCOMPort()
         {
             AddNewCOM cc = new AddNewCOM();
             cc.Owner = this;
@@ -757,7 +756,7 @@ namespace DeviceManager
 
         private void menuCOM_Create_Click(object sender, RoutedEventArgs e)
         {
-            CofingCOMPort();
+            ConfigCOMPort();
         }
         
         /// <summary>
