@@ -11,7 +11,7 @@ namespace uci
         /// against this rather than zero.
         /// </summary>
         public static readonly UInt32 InvalidSession = 0xffffffff;
-        /// <summary>=
+        /// <summary>
         /// 开启UCI操作
         /// </summary>
         /// <param name="_name">可为设备URL，或者设备SN值</param>
