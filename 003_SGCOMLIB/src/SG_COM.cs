@@ -327,16 +327,16 @@ namespace SG_COM_LIB
                 cp = new ConncectParams();
                 String pidStr = ParseField(addr, "[P:", "]", 0, out iEnd);
                 String vidStr = ParseField(addr, "[V:", "]", 0, out iEnd);
-                String productNmae = ParseField(addr, "[D:", "]", 0, out iEnd);
+                String productName = ParseField(addr, "[D:", "]", 0, out iEnd);
                 if (!String.IsNullOrEmpty(pidStr) && !String.IsNullOrEmpty(vidStr)) {
                     cp.IsUseNewID = 1;
                     // UInt16.Parse reads decimal and throws on hex or on values above 65535.
                     cp.PID = UInt16.Parse(pidStr);
                     cp.VID = UInt16.Parse(vidStr);
-                    cp.ProductName = productNmae;
+                    cp.ProductName = productName;
                 } else {
                     cp.IsUseNewID = 0;
-                    cp.ProductName = productNmae;
+                    cp.ProductName = productName;
                 }
                 COM_USB.SetConnectParams(ref cp);
                 ret = COM_USB.IsConnectedOK();
@@ -356,7 +356,7 @@ namespace SG_COM_LIB
 
                 if (type == STR_COM_NET_DHCP) { // 自动获取IP地址方式
 
-                    String port = ParseField(addr, "[P:", "]", 0, out iEnd); ;
+                    String port = ParseField(addr, "[P:", "]", 0, out iEnd);
                     System.Net.IPAddress ipaddr = _com_net.QueryIP(ConnectTimeOut);
                     if (ipaddr == null) {
                         return false;
@@ -369,7 +369,7 @@ namespace SG_COM_LIB
                 } else if (type == STR_COM_NET_Manual) { //手动输入IP地址方式
 
                     String ipaddrStr = ParseField(addr, "[I:", "]", 0, out iEnd);
-                    String port = ParseField(addr, "[P:", "]", 0, out iEnd); ;
+                    String port = ParseField(addr, "[P:", "]", 0, out iEnd);
                     ret = _com_net.Connect(System.Net.IPAddress.Parse(ipaddrStr), Int32.Parse(port), ConnectTimeOut);
                     _addr = ipaddrStr;
 
