@@ -14,10 +14,10 @@ namespace Tests
         {
             HistoryRecoder<int> history = new HistoryRecoder<int>(3);
             history.AddKey(1);
-            history.AddrKeyHistory(1, 1.0);
-            history.AddrKeyHistory(1, 2.0);
-            history.AddrKeyHistory(1, 3.0);
-            history.AddrKeyHistory(1, 4.0);
+            history.AddKeyHistory(1, 1.0);
+            history.AddKeyHistory(1, 2.0);
+            history.AddKeyHistory(1, 3.0);
+            history.AddKeyHistory(1, 4.0);
 
             double last;
             Assert.True(history.Last(1, out last));
@@ -30,7 +30,7 @@ namespace Tests
         public void UnregisteredKey_KeepsNothingAndIsNeverValid()
         {
             HistoryRecoder<string> history = new HistoryRecoder<string>(3);
-            history.AddrKeyHistory("CH1", 1.0);
+            history.AddKeyHistory("CH1", 1.0);
 
             double last;
             Assert.False(history.Last("CH1", out last));
@@ -55,8 +55,8 @@ namespace Tests
         {
             HistoryRecoder<int> history = new HistoryRecoder<int>(3);
             history.AddKey(1);
-            history.AddrKeyHistory(1, 10.0);
-            history.AddrKeyHistory(1, 12.0);
+            history.AddKeyHistory(1, 10.0);
+            history.AddKeyHistory(1, 12.0);
 
             double last;
             Assert.False(history.IsValid(1, 14.0, 3.0, out last));

@@ -27,7 +27,7 @@ namespace Tests
             Assert.NotNull(service.AddVisaHelper(GoodAddress));
             Assert.Null(service.AddVisaHelper("not a visa address"));
 
-            service.DestoryVisaHelper(GoodAddress);
+            service.DestroyVisaHelper(GoodAddress);
         }
 
         [Fact]
@@ -44,7 +44,7 @@ namespace Tests
             Assert.Equal("CH1:ARB:CARRIER #14", Encoding.ASCII.GetString(received, 0, 19));
             Assert.Equal(new byte[] { 0x00, 0x7F, 0x0A, 0xFF }, received[19..length]);
 
-            service.DestoryVisaHelper(GoodAddress);
+            service.DestroyVisaHelper(GoodAddress);
             Assert.True(helper.WriteBlock("SYSTEM:UPDATE", new byte[1]) < 0);
             File.Delete(path);
         }

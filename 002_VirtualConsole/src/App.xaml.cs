@@ -33,7 +33,7 @@ namespace Virtual_Console
             try
             {
                 base.OnStartup(e);
-                HandlStarupArgs(e);
+                HandleStartupArgs(e);
                 SetProcTopmost();
                 SetLanguage();
 
@@ -75,7 +75,7 @@ namespace Virtual_Console
             }
         }
 
-        private void HandlStarupArgs(StartupEventArgs e)
+        private void HandleStartupArgs(StartupEventArgs e)
         {
             // Address, built-in name and display name are required, in that order. A fourth
             // argument is optional and stored as SaleWay.
@@ -243,14 +243,14 @@ namespace Virtual_Console
                     VisaService.VisaService visaService = new VisaService.VisaService();
                     // The VISA helper is only a reachability probe: it is destroyed at once on
                     // success, and SGCOM stays unset for this class.
-                    VisaHelper visaHepler = visaService.AddVisaHelper(visaAddress);
-                    if (visaHepler == null)
+                    VisaHelper visaHelper = visaService.AddVisaHelper(visaAddress);
+                    if (visaHelper == null)
                     {
                         return false;
                     }
                     else
                     {
-                        visaService.DestoryVisaHelper(visaAddress);
+                        visaService.DestroyVisaHelper(visaAddress);
                         return true;
                     }
             }
@@ -261,11 +261,11 @@ namespace Virtual_Console
                 // about 6 seconds (two 2000 ms timeouts plus the sleep) before the error is
                 // reported. r carries the last UCI error code, which OnStartup passes to Shutdown
                 // as the exit code.
-                r = (int)SGCOM.Open(AppSetting.DevParams.ConnectAddr, 2000);
+                r = SGCOM.Open(AppSetting.DevParams.ConnectAddr, 2000);
                 if (UCIInterop.UCIError(r))
                 {
                     Thread.Sleep(2000);
-                    r = (int)SGCOM.Open(AppSetting.DevParams.ConnectAddr, 2000);
+                    r = SGCOM.Open(AppSetting.DevParams.ConnectAddr, 2000);
                 }
                 if (UCIInterop.UCIError(r))
                 {
@@ -514,7 +514,7 @@ namespace Virtual_Console
             if (subStrList.Length > 1)
             {
                 int offset = subStrList[1].IndexOf(']');
-                AppSetting.USBDevice.USBPIV = Convert.ToInt32(subStrList[1].Substring(0, offset), 16);
+                AppSetting.USBDevice.USBPID = Convert.ToInt32(subStrList[1].Substring(0, offset), 16);
             }
             subStrList = AppSetting.DevParams.ConnectAddr.Split(new string[] { "[VID:0x" }, StringSplitOptions.RemoveEmptyEntries);
             if (subStrList.Length > 1)
@@ -558,7 +558,7 @@ namespace Virtual_Console
             // react to every event.
             if (AppSetting.DevParams.COMType == COMType.USB)
             {
-                if (e.PID != AppSetting.USBDevice.USBPIV || e.VID != AppSetting.USBDevice.USBVID)
+                if (e.PID != AppSetting.USBDevice.USBPID || e.VID != AppSetting.USBDevice.USBVID)
                 {
                     return;
                 }

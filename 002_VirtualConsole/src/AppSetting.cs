@@ -30,7 +30,7 @@ namespace Virtual_Console {
     public static bool IsConnectedOK() { return App.SGCOM.IsConnectedOK(); }
 
     public static void AppendLog(string format, params object[] args) {
-      if(IsEnableOutoutLog == false) return;
+      if(IsEnableOutputLog == false) return;
 
       // Created on the first logged call, so one file per run. Its name uses unpadded parts, so
       // month 1 day 12 and month 11 day 2 both give "112".
@@ -67,7 +67,7 @@ namespace Virtual_Console {
     }
 
     public class USBDev {
-      public int USBPIV;
+      public int USBPID;
       public int USBVID;
     }
 
@@ -89,7 +89,7 @@ namespace Virtual_Console {
     /// Checked once when the class initializes, in the current directory at that time; creating
     /// debug.debug later does not enable logging.
     /// </summary>
-    private static bool IsEnableOutoutLog = File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "debug.debug"));
+    private static bool IsEnableOutputLog = File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "debug.debug"));
 
     public static Dictionary<string, string> DisplayNameDict { get; set; }
   }

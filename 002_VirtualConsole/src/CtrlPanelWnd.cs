@@ -18,7 +18,7 @@ namespace Virtual_Console
     public class CtrlPanelWnd : Window
     {
         /// <summary>
-        /// How LocalFile shows a file.
+        /// How LocateFile shows a file.
         /// </summary>
         public enum StartMode
         {
@@ -138,7 +138,7 @@ namespace Virtual_Console
         /// <summary>
         /// Shows the file as mode says (Explorer is the only mode).
         /// </summary>
-        public void LocalFile(string path, StartMode mode)
+        public void LocateFile(string path, StartMode mode)
         {
             Process.Start("explorer.exe", string.Format("/select,\"{0}\"", path));
         }
@@ -176,7 +176,7 @@ namespace Virtual_Console
         /// <summary>
         /// Puts the picture an Image shows (the screen mirror) on the clipboard.
         /// </summary>
-        public void CopyToImageToClipboard(Image image)
+        public void CopyImageToClipboard(Image image)
         {
             BitmapSource source = image.Source as BitmapSource;
             if (source != null)

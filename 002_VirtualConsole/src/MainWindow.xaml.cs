@@ -492,7 +492,7 @@ namespace Virtual_Console
             string _FileName = this.CaptureScreenToFile();
             if (string.IsNullOrEmpty(_FileName) == false)
             {
-                LocalFile(_FileName, StartMode.Explorer);
+                LocateFile(_FileName, StartMode.Explorer);
             }
         }
 
@@ -618,7 +618,7 @@ namespace Virtual_Console
 
         private void _menuCopyToClipBoard_Click(object sender, RoutedEventArgs e)
         {
-            this.CopyToImageToClipboard(this.imageScreen);
+            this.CopyImageToClipboard(this.imageScreen);
         }
 
         private void btnCHB_Click(object sender, RoutedEventArgs e)

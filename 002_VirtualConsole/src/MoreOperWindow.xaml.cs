@@ -246,13 +246,13 @@ namespace Virtual_Console
                 return;
             }
         }
-        bool _IsCannelFileTransfer = false;
+        bool _IsCancelFileTransfer = false;
         private void SGCOM_FileTranfer(object sender, FileTransferArgs e)
         {
             Thread_UI_FileProc(e,0);
             // A nonzero Return tells the sender to stop the transfer; -1 is returned once the user
             // has agreed to cancel in Window_Closing.
-            e.Return = _IsCannelFileTransfer ? -1 : 0;
+            e.Return = _IsCancelFileTransfer ? -1 : 0;
         }
         private delegate void ThreadProcBarProc(FileTransferArgs e,int r);
         private void Thread_UI_FileProc(FileTransferArgs e,int r)
@@ -272,7 +272,7 @@ namespace Virtual_Console
                 {
                     this.u_procBar.Visibility = Visibility.Visible;
                     this.u_procBar.Maximum = e.FrameSum;
-                    _IsCannelFileTransfer = false;
+                    _IsCancelFileTransfer = false;
                     return;
                 }
                 this.u_procBar.Value = e.FrameCount;
@@ -339,7 +339,7 @@ namespace Virtual_Console
             {
                 if (MessageBox.Show("正在传输文件！ 是否取消？", "文件传输", MessageBoxButton.YesNo)==MessageBoxResult.Yes)
                 {
-                    _IsCannelFileTransfer=true;
+                    _IsCancelFileTransfer=true;
                     e.Cancel = false;
                 }               
             }

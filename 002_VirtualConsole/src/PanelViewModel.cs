@@ -383,7 +383,7 @@ namespace Virtual_Console
 
             lock (_AccessLock)
             {
-                int endTick;
+                int startTick;
                 UciStatus ret;
 
                 try
@@ -404,10 +404,10 @@ namespace Virtual_Console
                         return;
                     }
 
-                    endTick = Environment.TickCount;
+                    startTick = Environment.TickCount;
                     ret = App.SGCOM.ReadScreen(this._screenUpdate.PixelsBuffer, timeout);
                     
-                    Console.WriteLine("capturen screen use time :{0} ms", Environment.TickCount - endTick);
+                    Console.WriteLine("capturen screen use time :{0} ms", Environment.TickCount - startTick);
 
                     if (UCIInterop.UCISuccess((int)ret))
                     {

@@ -59,7 +59,7 @@ namespace Virtual_Console.DataAccess
                 if (AppSetting.DevParams.COMType == uci.COMType.TCP)
                     timeout = 250;
 
-                r = (int)Write(msg, 1000);
+                r = Write(msg, 1000);
 
                 if (r >= 0)
                 {
@@ -81,7 +81,7 @@ namespace Virtual_Console.DataAccess
                 if (AppSetting.DevParams.COMType == uci.COMType.TCP)
                     timeout = 250;
 
-                r = (int)Write(msg, 1000);
+                r = Write(msg, 1000);
 
                 if (r >= 0)
                 {
@@ -138,7 +138,7 @@ namespace Virtual_Console.DataAccess
                 String rd = "0";
                 int r;
 
-                r = (int)Write(msg, 1000);
+                r = Write(msg, 1000);
 
                 if (r >= 0)
                 {
@@ -177,7 +177,7 @@ namespace Virtual_Console.DataAccess
                 v = String.Empty;
                 int r;
 
-                r = (int)Write(msg, 1000);
+                r = Write(msg, 1000);
 
                 if (r >= 0)
                 {

@@ -34,7 +34,7 @@ namespace Virtual_Console.Model
         /// A value for an unregistered key is dropped. For example, with a limit of 3, adding 1, 2,
         /// 3, 4 leaves 2, 3, 4.
         /// </summary>
-        public void AddrKeyHistory(TKey key, Double value)
+        public void AddKeyHistory(TKey key, Double value)
         {
             List<Double> v;
 

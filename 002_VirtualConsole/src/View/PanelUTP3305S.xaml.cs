@@ -310,19 +310,19 @@ namespace Virtual_Console.View
         private void CreateModel()
         {
             double errorThreshold_voltage = Settings.Default.P3KC_WARNING_SUB_VOL;
-            double errorThreshold_currentt = Settings.Default.P3KC_WARNING_SUB_CURRENT;
+            double errorThreshold_current = Settings.Default.P3KC_WARNING_SUB_CURRENT;
             // Only CH1 and CH2 have numeric set boxes. CH3 voltage is a fixed choice handled by
             // the CH3 combo box, so it has no entry here.
             _DictBtnDUP = new Dictionary<Button, UIBinding>()
             {
                 {u_btnVSET1,new UIBinding(){SetUI=u_propCH1Voltage,UpdateUI=u_tbCH1Voltage,ErrorSub=errorThreshold_voltage,Unit="V"}},
-                {u_btnISET1,new UIBinding(){SetUI=u_propCH1Current,UpdateUI=u_tbCH1Current,ErrorSub=errorThreshold_currentt,Unit="A"}},
+                {u_btnISET1,new UIBinding(){SetUI=u_propCH1Current,UpdateUI=u_tbCH1Current,ErrorSub=errorThreshold_current,Unit="A"}},
                 {u_btnOVP1, new UIBinding(){SetUI=u_propCH1OVP,UpdateUI=u_tbCH1OVP,ErrorSub=errorThreshold_voltage,Unit="V"}},
-                {u_btnOCP1, new UIBinding(){SetUI=u_propCH1OCP,UpdateUI=u_tbCH1OCP,ErrorSub=errorThreshold_currentt,Unit="A"}},
+                {u_btnOCP1, new UIBinding(){SetUI=u_propCH1OCP,UpdateUI=u_tbCH1OCP,ErrorSub=errorThreshold_current,Unit="A"}},
                 {u_btnVSET2,new UIBinding(){SetUI=u_propCH2Voltage,UpdateUI=u_tbCH2Voltage,ErrorSub=errorThreshold_voltage,Unit="V"}},
-                {u_btnISET2,new UIBinding(){SetUI=u_propCH2Current,UpdateUI=u_tbCH2Current,ErrorSub=errorThreshold_currentt,Unit="A"}},
+                {u_btnISET2,new UIBinding(){SetUI=u_propCH2Current,UpdateUI=u_tbCH2Current,ErrorSub=errorThreshold_current,Unit="A"}},
                 {u_btnOVP2, new UIBinding(){SetUI=u_propCH2OVP,UpdateUI=u_tbCH2OVP,ErrorSub=errorThreshold_voltage,Unit="V"}},
-                {u_btnOCP2, new UIBinding(){SetUI=u_propCH2OCP,UpdateUI=u_tbCH2OCP,ErrorSub=errorThreshold_currentt,Unit="A"}},
+                {u_btnOCP2, new UIBinding(){SetUI=u_propCH2OCP,UpdateUI=u_tbCH2OCP,ErrorSub=errorThreshold_current,Unit="A"}},
             };
             // HandleCommand reads these Tags back as CommandTag. Any combo box or button that
             // calls ComboBox_SelectionChanged or Button_Click without a Tag is ignored.
@@ -452,18 +452,18 @@ namespace Virtual_Console.View
         {
             uint index_file = 0;
             uint index_folder = 0;
-            uint m_file = 0;
-            uint m_autosave = 0;
+            uint m_channel = 0;
+            uint m_fileType = 0;
             uint m_index;
-            m_file = ((_info >> 9) & 3);
-            m_autosave = ((_info >> 8) & 1);
+            m_channel = ((_info >> 9) & 3);
+            m_fileType = ((_info >> 8) & 1);
             m_index = (_info & 0xff); 
             // Timer files on CH3 sit in folder 3, with the file number equal to the row. For CH1
             // and CH2 the rows fill folders of five: row 7 gives file 2, folder 2, and row 10
             // gives file 5, folder 2.
-            if (m_autosave == 0)
+            if (m_fileType == 0)
             {
-                if (m_file == 3)
+                if (m_channel == 3)
                 {
                     index_file = m_index;
                     index_folder = 3;
@@ -536,15 +536,15 @@ namespace Virtual_Console.View
         {
             uint index_file = 0;
             uint index_folder = 0;
-            uint m_file = 0;
-            uint m_autosave = 0;
+            uint m_channel = 0;
+            uint m_fileType = 0;
             uint m_index;
-            m_file = ((_info >> 9) & 3);
-            m_autosave = ((_info >> 8) & 1);
+            m_channel = ((_info >> 9) & 3);
+            m_fileType = ((_info >> 8) & 1);
             m_index = (_info & 0xff);
-            if (m_autosave == 0)
+            if (m_fileType == 0)
             {
-                if (m_file == 3)
+                if (m_channel == 3)
                 {
                     index_file = m_index;
                     index_folder = 3;
@@ -605,15 +605,15 @@ namespace Virtual_Console.View
         {
             uint index_file = 0;
             uint index_folder = 0;
-            uint m_file = 0;
-            uint m_autosave = 0;
+            uint m_channel = 0;
+            uint m_fileType = 0;
             uint m_index;
-            m_file = ((_info >> 9) & 3);
-            m_autosave = ((_info >> 8) & 1);
+            m_channel = ((_info >> 9) & 3);
+            m_fileType = ((_info >> 8) & 1);
             m_index = (_info & 0xff);
-            if (m_autosave == 0)
+            if (m_fileType == 0)
             {
-                if (m_file == 3)
+                if (m_channel == 3)
                 {
                     index_file = m_index;
                     index_folder = 3;
@@ -662,7 +662,7 @@ namespace Virtual_Console.View
                     _COM.SetParam(string.Format(":STORage:LOCation {0},{1}\r\n", index_file, index_folder));
                     _COM.SetParam(":STORage:LOAD\r\n");
                     // Bit 8 chooses which sequence to resync: 0 is timer and 1 is delay.
-                    switch(m_autosave)
+                    switch(m_fileType)
                     {
                         case 0:
                             WaitBox.Show(fl, () =>
@@ -898,7 +898,7 @@ namespace Virtual_Console.View
                             row.Header = (i + 1).ToString();
                         }
                     }
-                    catch { };
+                    catch { }
                 }
             }
         }
@@ -928,7 +928,7 @@ namespace Virtual_Console.View
                             row.Header = (i + 1).ToString();
                         }
                     }
-                    catch { };
+                    catch { }
                 }
             }
         }
@@ -994,7 +994,7 @@ namespace Virtual_Console.View
         /// Removes the previous graphs before adding new ones, so pressing Run again does not stack
         /// duplicate lines. Removing a graph that is not present has no effect.
         /// </summary>
-        private void ChannePlotterRun(ChartPlotter sender)
+        private void ChannelPlotterRun(ChartPlotter sender)
         {
             u_plotterHistory.Children.Remove(_graphCH1);
             u_plotterHistory.Children.Remove(_graphCH2);
@@ -1138,7 +1138,7 @@ namespace Virtual_Console.View
         }
         private void menuRun_Click(object sender, RoutedEventArgs e)
         {
-            ChannePlotterRun(sender as ChartPlotter);
+            ChannelPlotterRun(sender as ChartPlotter);
         }
         /// <summary>
         /// Reads set values and protection limits from one SYNC? reply, records them as the
@@ -1160,28 +1160,28 @@ namespace Virtual_Console.View
                 // 52 and 80, 84 for CH2.
                 temp = BitConverter.ToSingle(rspAry, 36);
                 _settingViewModel.Voltage_CH1 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH1Voltage, temp);
+                _DictHistory.AddKeyHistory(u_propCH1Voltage, temp);
                 temp = BitConverter.ToSingle(rspAry, 40);
                 _settingViewModel.Current_CH1 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH1Current, temp);
+                _DictHistory.AddKeyHistory(u_propCH1Current, temp);
                 temp = BitConverter.ToSingle(rspAry, 72);
                 _settingViewModel.OVP_CH1 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH1OVP, temp);
+                _DictHistory.AddKeyHistory(u_propCH1OVP, temp);
                 temp = BitConverter.ToSingle(rspAry, 76);
                 _settingViewModel.OCP_CH1 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH1OCP, temp);
+                _DictHistory.AddKeyHistory(u_propCH1OCP, temp);
                 temp = BitConverter.ToSingle(rspAry, 48);
                 _settingViewModel.Voltage_CH2 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH2Voltage, temp);
+                _DictHistory.AddKeyHistory(u_propCH2Voltage, temp);
                 temp = BitConverter.ToSingle(rspAry, 52);
                 _settingViewModel.Current_CH2 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH2Current, temp);
+                _DictHistory.AddKeyHistory(u_propCH2Current, temp);
                 temp = BitConverter.ToSingle(rspAry, 80);
                 _settingViewModel.OVP_CH2 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH2OVP, temp);
+                _DictHistory.AddKeyHistory(u_propCH2OVP, temp);
                 temp = BitConverter.ToSingle(rspAry, 84);
                 _settingViewModel.OCP_CH2 = temp;
-                _DictHistory.AddrKeyHistory(u_propCH2OCP, temp);
+                _DictHistory.AddKeyHistory(u_propCH2OCP, temp);
                 // CH3 only offers fixed voltages. The combo box entry whose numeric code, narrowed
                 // to float like the reply, equals the set value at offset 60 is selected. A value
                 // with no matching code leaves the selection unchanged.
@@ -1731,16 +1731,16 @@ namespace Virtual_Console.View
                 }
             }
         }
-        private bool GetUIBinding(Xceed.Wpf.Toolkit.DoubleUpDown s,out UIBinding uiBindng)
+        private bool GetUIBinding(Xceed.Wpf.Toolkit.DoubleUpDown s,out UIBinding uiBinding)
         {
-            uiBindng = default(UIBinding);
+            uiBinding = default(UIBinding);
             if (s == null)
                 return false;
             foreach (var item in _DictBtnDUP)
             {
                 if (item.Value.SetUI == s)
                 {
-                    uiBindng = item.Value;
+                    uiBinding = item.Value;
                     return true;
                 }
             }
@@ -1928,7 +1928,7 @@ namespace Virtual_Console.View
                 {
                     // The history is updated once the set is accepted, before the read-back is
                     // compared.
-                    _DictHistory.AddrKeyHistory(s, dvalue);
+                    _DictHistory.AddKeyHistory(s, dvalue);
                     double dvalue2 = 0;
                     double.TryParse(s.Text, out dvalue);
                     if (_COM.QueryValue(s.Tag as string + "?\r\n", 500, out dvalue2))
@@ -1973,8 +1973,8 @@ namespace Virtual_Console.View
                 string strText = u_tbCH2Voltage.Text;
                 double.TryParse(strText, out dvalue);
                 u_propCH2Voltage.Text = strText;
-                _DictHistory.AddrKeyHistory(u_propCH2Voltage, dvalue);
-                _DictHistory.AddrKeyHistory(u, dvalue);
+                _DictHistory.AddKeyHistory(u_propCH2Voltage, dvalue);
+                _DictHistory.AddKeyHistory(u, dvalue);
                 u.Text = (string)s.Text.Clone();
                 UpdateUI_Setting(u, s.Text);
             }
@@ -1984,8 +1984,8 @@ namespace Virtual_Console.View
                 string strText = u_tbCH2Current.Text;
                 double.TryParse(strText, out dvalue);
                 u_propCH2Current.Text = strText;
-                _DictHistory.AddrKeyHistory(u_propCH2Current, dvalue);
-                _DictHistory.AddrKeyHistory(u, dvalue);
+                _DictHistory.AddKeyHistory(u_propCH2Current, dvalue);
+                _DictHistory.AddKeyHistory(u, dvalue);
                 u.Text = (string)s.Text.Clone();
                 UpdateUI_Setting(u, s.Text);
             }

@@ -32,12 +32,12 @@ namespace Virtual_Console.View
 {
     public partial class PowerApp : Window
     {        
-        int i = 0;
+        int index = 0;
         ObservableCollection<TimerData> _custdata;
         ObservableDataSource<Point> _dataSource = new ObservableDataSource<Point>();
         ObservableDataSource<Point> _dataSource2 = new ObservableDataSource<Point>();
         ObservableDataSource<Point> _dataSourceCurrentCH1 = new ObservableDataSource<Point>();
-        ObservableDataSource<Point> _dataSourceCcurrentCH2 = new ObservableDataSource<Point>();
+        ObservableDataSource<Point> _dataSourceCurrentCH2 = new ObservableDataSource<Point>();
         PerformanceCounter _cpuPerformance = new PerformanceCounter();
         private DispatcherTimer _timer = new DispatcherTimer();
 
@@ -58,7 +58,7 @@ namespace Virtual_Console.View
         private delegate void Thread_UpdateView();
         private HistoryRecoder<DoubleUpDown> _DictHistory = new HistoryRecoder<DoubleUpDown>(1);
         private Dictionary<Button, UIBinding> _DictBtnDUP;
-        private CMD _cmdConifg;
+        private CMD _cmdConfig;
         private List<MenuItem> _MX;
         AllStatus _threadStatus = new AllStatus { Status = 0, Beep = 0, Lock = 0 };
         AllStatus _timerStatus = new AllStatus { Status = 0, Beep = 0, Lock = 0 };
@@ -154,7 +154,7 @@ namespace Virtual_Console.View
             _DictHistory.AddKey(u_propCH2OCP);
 
 
-            _cmdConifg = new CMD()
+            _cmdConfig = new CMD()
             {
                 Beep_OFF = Settings.Default.P3KC_Beep_OFF,
                 Beep_ON = Settings.Default.P3KC_Beep_ON,
@@ -245,12 +245,12 @@ namespace Virtual_Console.View
             // Bits 2-3 of the status byte hold the tracking mode: 1 is serial, 2 is parallel, and
             // 0 or 3 both fall back to independent. Example: status 0x08 gives (0x08 >> 2) & 3 =
             // 2, which is parallel.
-            int arigin = (status >> 2) & 0x03;
-            switch (arigin)
+            int tracking = (status >> 2) & 0x03;
+            switch (tracking)
             {
-                case 1:
+                case (int)TrackMode.Serial:
                     return TrackMode.Serial;
-                case 2:
+                case (int)TrackMode.Parallel:
                     return TrackMode.Parallel;
                 default: return TrackMode.Independent;
             }
@@ -405,7 +405,7 @@ namespace Virtual_Console.View
             _cpuPerformance.CategoryName = "Processor";
             _cpuPerformance.CounterName = "% Processor Time";
             _cpuPerformance.InstanceName = "_Total";
-            double x = i;
+            double x = index;
             double y = 0;
             double y2 = 0;
             y = _threadStatus.CH1_VOUT;
@@ -420,9 +420,9 @@ namespace Virtual_Console.View
             Point point3 = new Point(x, y);
             Point point4 = new Point(x, y2);            
             _dataSourceCurrentCH1.AppendAsync(this.Dispatcher, point3);
-            _dataSourceCcurrentCH2.AppendAsync(this.Dispatcher, point4);
+            _dataSourceCurrentCH2.AppendAsync(this.Dispatcher, point4);
 
-            i++;
+            index++;
         }
         /// <summary>
         /// The old graphs are removed before new ones are added, and Tick is detached before it is
@@ -456,7 +456,7 @@ namespace Virtual_Console.View
                 "CH1"
             );
             _graphCurrentCH2 = u_plotterCurrent.AddLineGraph(
-                _dataSourceCcurrentCH2,
+                _dataSourceCurrentCH2,
                 Colors.GreenYellow,
                 2,
                 "CH2"
@@ -536,7 +536,7 @@ namespace Virtual_Console.View
         private void menuClear_Click(object sender, RoutedEventArgs e)
         {
             _timer.Stop();
-            i = 0;
+            index = 0;
             u_plotterHistory.Children.Remove(_graphCH1);
             u_plotterHistory.Children.Remove(_graphCH2);
             _dataSource = new ObservableDataSource<Point>();
@@ -545,7 +545,7 @@ namespace Virtual_Console.View
             u_plotterCurrent.Children.Remove(_graphCurrentCH1);
             u_plotterCurrent.Children.Remove(_graphCurrentCH2);
             _dataSourceCurrentCH1 = new ObservableDataSource<Point>();
-            _dataSourceCcurrentCH2 = new ObservableDataSource<Point>();
+            _dataSourceCurrentCH2 = new ObservableDataSource<Point>();
 
         }
         private void menuRun_Click(object sender, RoutedEventArgs e)
@@ -575,14 +575,14 @@ namespace Virtual_Console.View
             {
                 u_propCH1Voltage.Text = string.Format("{0:f2}", value);
                 u_tbCH1Voltage.Text = u_propCH1Voltage.Text;
-                _DictHistory.AddrKeyHistory(u_propCH1Voltage, value);
+                _DictHistory.AddKeyHistory(u_propCH1Voltage, value);
             }
             isOk = _COM.QueryValue("ISET1?", timeout, out value);
             if (isOk)
             {
                 u_propCH1Current.Text = string.Format("{0:f3}", value);
                 u_tbCH1Current.Text = u_propCH1Current.Text;
-                _DictHistory.AddrKeyHistory(u_propCH1Current, value);
+                _DictHistory.AddKeyHistory(u_propCH1Current, value);
             }
 
             isOk = _COM.QueryValue("VSET2?", timeout, out value);
@@ -590,58 +590,58 @@ namespace Virtual_Console.View
             {
                 u_propCH2Voltage.Text = string.Format("{0:f2}", value);
                 u_tbCH2Voltage.Text = u_propCH2Voltage.Text;
-                _DictHistory.AddrKeyHistory(u_propCH2Voltage, value);
+                _DictHistory.AddKeyHistory(u_propCH2Voltage, value);
             }
             isOk = _COM.QueryValue("ISET2?", timeout, out value);
             if (isOk)
             {
                 u_propCH2Current.Text = string.Format("{0:f3}", value);
                 u_tbCH2Current.Text = u_propCH2Current.Text;
-                _DictHistory.AddrKeyHistory(u_propCH2Current, value);
+                _DictHistory.AddKeyHistory(u_propCH2Current, value);
             }
             // OVP/OCP query commands are built from settings plus the channel suffix. Example: if
             // OVPSET_Query were "OVPSET", the command sent would be "OVPSET1?". On failure, the
             // readout shows "--" so an old limit is not left on display.
-            isOk = _COM.QueryValue(_cmdConifg.OVPSET_Query + "1?", timeout, out value);
+            isOk = _COM.QueryValue(_cmdConfig.OVPSET_Query + "1?", timeout, out value);
             if (isOk)
             {
                 u_propCH1OVP.Text = string.Format("{0:f2}", value);
                 u_tbCH1OVP.Text = u_propCH1OVP.Text + "V";
-                _DictHistory.AddrKeyHistory(u_propCH1OVP, value);
+                _DictHistory.AddKeyHistory(u_propCH1OVP, value);
             }
             else
             {
                 u_tbCH1OVP.Text = _InvalidData;
             }
-            isOk = _COM.QueryValue(_cmdConifg.OCPSET_Query + "1?", timeout, out value);
+            isOk = _COM.QueryValue(_cmdConfig.OCPSET_Query + "1?", timeout, out value);
             if (isOk)
             {
                 u_propCH1OCP.Text = string.Format("{0:f3}", value);
                 u_tbCH1OCP.Text = u_propCH1OCP.Text + "A";
-                _DictHistory.AddrKeyHistory(u_propCH1OCP, value);
+                _DictHistory.AddKeyHistory(u_propCH1OCP, value);
             }
             else
             {
                 u_tbCH1OCP.Text = _InvalidData;
             }
 
-            isOk = _COM.QueryValue(_cmdConifg.OVPSET_Query + "2?", timeout, out value);
+            isOk = _COM.QueryValue(_cmdConfig.OVPSET_Query + "2?", timeout, out value);
             if (isOk)
             {
                 u_propCH2OVP.Text = string.Format("{0:f2}", value);
                 u_tbCH2OVP.Text = u_propCH2OVP.Text + "V";
-                _DictHistory.AddrKeyHistory(u_propCH2OVP, value);
+                _DictHistory.AddKeyHistory(u_propCH2OVP, value);
             }
             else
             {
                 u_tbCH2OVP.Text = _InvalidData;
             }
-            isOk = _COM.QueryValue(_cmdConifg.OCPSET_Query + "2?", timeout, out value);
+            isOk = _COM.QueryValue(_cmdConfig.OCPSET_Query + "2?", timeout, out value);
             if (isOk)
             {
                 u_propCH2OCP.Text = string.Format("{0:f3}", value);
                 u_tbCH2OCP.Text = u_propCH2OCP.Text + "A";
-                _DictHistory.AddrKeyHistory(u_propCH2OCP, value);
+                _DictHistory.AddKeyHistory(u_propCH2OCP, value);
             }
             else
             {
@@ -707,7 +707,7 @@ namespace Virtual_Console.View
         {
             // The beep byte is compared as its decimal text against the configured Beep_ON string.
             // Example: a byte of 1 matches only when Beep_ON is "1".
-            u_menuBeep.IsChecked = _cmdConifg.Beep_ON.CompareTo(status.ToString()) == 0 ? true : false;
+            u_menuBeep.IsChecked = _cmdConfig.Beep_ON.CompareTo(status.ToString()) == 0 ? true : false;
         }
 
         private void SyncStatus_Lock_UI(byte status)
@@ -807,15 +807,15 @@ namespace Virtual_Console.View
                 }
             }
         }
-        private bool GetUIBinding(DoubleUpDown s, out UIBinding uiBindng)
+        private bool GetUIBinding(DoubleUpDown s, out UIBinding uiBinding)
         {
-            uiBindng = new UIBinding();
+            uiBinding = new UIBinding();
             if (s == null) return false;
             foreach(var item in _DictBtnDUP)
             {
                 if (item.Value.SetUI == s)
                 {
-                    uiBindng = item.Value;
+                    uiBinding = item.Value;
                     return true;
                 }
             }
@@ -845,8 +845,8 @@ namespace Virtual_Console.View
             // An exception in the set-and-verify path is shown as a red tip.
             try
             {                
-                UIBinding uiBindng;
-                if (!GetUIBinding(s, out uiBindng))
+                UIBinding uiBinding;
+                if (!GetUIBinding(s, out uiBinding))
                 {
                     return;
                 }
@@ -857,9 +857,9 @@ namespace Virtual_Console.View
                 // the ErrorSub tolerance from settings. On failure, cv holds the previous value.
                 // Example: if cv is 5.00 V and 12.00 V is typed, the warning reports a 7.00 V
                 // step. Answering No restores the field to cv in the field's own F2/F3 format.
-                if (!_DictHistory.IsValid(s, v, uiBindng.ErrorSub, out cv))
+                if (!_DictHistory.IsValid(s, v, uiBinding.ErrorSub, out cv))
                 {
-                    if (System.Windows.MessageBox.Show(string.Format(Virtual_Console.Properties.Resources.P_TIPS_SET_WARNING, cv,uiBindng.Unit,v, uiBindng.Unit, Math.Abs(v-cv), uiBindng.Unit), Virtual_Console.Properties.Resources.P_TIPS_TITLE_WARNING, MessageBoxButton.YesNo) == MessageBoxResult.No)
+                    if (System.Windows.MessageBox.Show(string.Format(Virtual_Console.Properties.Resources.P_TIPS_SET_WARNING, cv,uiBinding.Unit,v, uiBinding.Unit, Math.Abs(v-cv), uiBinding.Unit), Virtual_Console.Properties.Resources.P_TIPS_TITLE_WARNING, MessageBoxButton.YesNo) == MessageBoxResult.No)
                     {
                         var fs = GetFormatString(s, cv); 
                         if(fs!=null)
@@ -876,7 +876,7 @@ namespace Virtual_Console.View
                 if (isOk == true
                     )
                 {
-                    _DictHistory.AddrKeyHistory(s, v);
+                    _DictHistory.AddKeyHistory(s, v);
                     #region check
                     double checkV = 0;
                     // v is parsed again from the current text before the read-back, so it is
@@ -927,8 +927,8 @@ namespace Virtual_Console.View
                 string txt = u_tbCH2Voltage.Text;
                 double.TryParse(txt, out v);
                 u_propCH2Voltage.Text = txt;
-                _DictHistory.AddrKeyHistory(u_propCH2Voltage, v);
-                _DictHistory.AddrKeyHistory(upds, v);
+                _DictHistory.AddKeyHistory(u_propCH2Voltage, v);
+                _DictHistory.AddKeyHistory(upds, v);
                 upds.Text = s.Text;
                 UpdateUI_Setting(upds, s.Text);
             }
@@ -938,8 +938,8 @@ namespace Virtual_Console.View
                 string txt = u_tbCH2Current.Text;
                 double.TryParse(txt, out v);
                 u_propCH2Current.Text = txt;
-                _DictHistory.AddrKeyHistory(u_propCH2Current, v);
-                _DictHistory.AddrKeyHistory(upds, v);
+                _DictHistory.AddKeyHistory(u_propCH2Current, v);
+                _DictHistory.AddKeyHistory(upds, v);
                 upds.Text = s.Text;
                 UpdateUI_Setting(upds, s.Text);
             }
@@ -1057,7 +1057,7 @@ namespace Virtual_Console.View
 
         private void _menuBeep_Click(object sender, RoutedEventArgs e)
         {
-            string cmd = "BEEP" + (u_menuBeep.IsChecked ? _cmdConifg.Beep_ON : _cmdConifg.Beep_OFF);
+            string cmd = "BEEP" + (u_menuBeep.IsChecked ? _cmdConfig.Beep_ON : _cmdConfig.Beep_OFF);
             _COM.SetParam(cmd);
         }
 

@@ -113,9 +113,9 @@ namespace Virtual_Console.View
             // be read. The toggle buttons are then left as they were rather than reset.
             // App.SGCOM is read here rather than kept, so after a reconnect the new session is
             // polled; for this window's device class it is a uci_utg4162a.
-            int moreCount = ((uci_utg4162a)App.SGCOM).SyncLedStatus(ref _LedStatus, 1000);
+            int readCount = ((uci_utg4162a)App.SGCOM).SyncLedStatus(ref _LedStatus, 1000);
 
-            if (moreCount >= 0 )
+            if (readCount >= 0 )
             {
                 u_btnCH1.IsChecked = (_LedStatus.CH1 == VSwitch.Open);
                 u_btnCH2.IsChecked = (_LedStatus.CH2 == VSwitch.Open);
@@ -614,7 +614,7 @@ namespace Virtual_Console.View
         #region _MenuItemCopyToClipboard
         private void _menuCopyToClipBoard_Click(object sender, RoutedEventArgs e)
         {
-            this.CopyToImageToClipboard(this.imageScreen);
+            this.CopyImageToClipboard(this.imageScreen);
         }
         #endregion
     }

@@ -38,7 +38,7 @@ namespace VisaService
         /// <summary>
         /// Closes the session opened for the address and forgets it.
         /// </summary>
-        public void DestoryVisaHelper(string address)
+        public void DestroyVisaHelper(string address)
         {
             VisaHelper helper;
             if (_helpers.TryGetValue(address, out helper))

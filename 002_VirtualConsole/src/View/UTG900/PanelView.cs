@@ -29,7 +29,7 @@ namespace Virtual_Console.View.UTG900
             Title = visaAddress;
             DownloadComand = new RelayCommandT(DownloadARB);
             UpdateComand = new RelayCommandT(DownloadBin);
-            Closed += delegate { _visaService.DestoryVisaHelper(_visaAddress); };
+            Closed += delegate { _visaService.DestroyVisaHelper(_visaAddress); };
         }
 
         private void DownloadARB()
@@ -69,7 +69,7 @@ namespace Virtual_Console.View.UTG900
             bool isSuccess = helper.WriteBlock(header, File.ReadAllBytes(path)) >= 0;
             if (!isSuccess)
             {
-                _visaService.DestoryVisaHelper(_visaAddress);
+                _visaService.DestroyVisaHelper(_visaAddress);
             }
             ShowTips(Path.GetFileName(path) + ": " + (isSuccess ? Virtual_Console.Properties.Resources.TIPS_EXECUTE_SUCCESSES : Virtual_Console.Properties.Resources.TIPS_EXECUTE_FAILED));
         }
